@@ -1,0 +1,88 @@
+using System;
+using Assets.Code.Cars.Customizable;
+using Assets.Code.Configuration;
+using Assets.Code.Configuration.ConfigClasses;
+using Assets.Code.GameType;
+using Assets.Code.Models;
+using Assets.Code.Screens.Events;
+using Assets.Code.Settings;
+using Assets.Code.Utils;
+using Assets.Code.Utils.CameraBlur;
+using Assets.modules.screen_controller;
+using Assets.modules.module_sounds;
+using Assets.modules.sounds.Code.Songs;
+using CarMigration;
+using com.beltelor.TLPGame;
+using com.beltelor.TLPGame.Analytics;
+using com.beltelor.TLPGame.Analytics.c;
+using com.beltelor.TLPGame.AdNetworks;
+using com.beltelor.TLPGame.mono;
+using com.beltelor.TLPGame.prefs;
+using com.beltelor.TLPGame.prefs.impl;
+using com.beltelor.TLPGame.serializer;
+using com.beltelor.TLPGame.serializer.impl;
+using com.beltelor.TLPLib.Async;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.Reactive;
+using DG.Tweening;
+using JetBrains.Annotations;
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace Assets.Code.Screens.Forwarded {
+  public abstract class LevelFinishedScreenNormal : LevelFinishedScreenBase {
+    [SerializeField, NotNull] protected UIClickForwarder continueOnWin;
+    [SerializeField, NotNull] protected UIClickForwarder continueOnLose;
+
+    public abstract Init createScreen(
+      IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config, GameConfigCommon commonConfig, TLPAnalytics analytics,
+      Option<GameCoinsModel> coinsModelOpt, Option<SoundInfo> watchAdToGetMoreCoinsSound, Future<TLPAds> adsF, CarMaterialFactory carMaterialFactory,
+      Option<CurrencyModule> currencyModuleOpt
+    );
+
+    public abstract new class Init : LevelFinishedScreenBase.Init {
+      readonly LevelFinishedScreenNormal backing;
+
+      bool firstPlayExperience;
+
+      protected Init(LevelFinishedScreenNormal backing, IObserver<ScreenEvent> eventStream, Future<TLPAds> adsF) : base(backing, eventStream, adsF) {
+        this.backing = backing;
+        backing.continueOnWin.onClick.join(backing.continueOnLose.onClick).subscribe(
+          backing.gameObject, _ => eventStream.push(ScreenEventContinueClicked.instance)
+        );
+      }
+
+      public virtual void prepareForShowing(LevelId levelId, LevelCompletedNormalData data, bool firstPlayExperience) {
+        this.firstPlayExperience = firstPlayExperience;
+        prepareForShowingBase(data);
+      }
+
+      protected override void setButtonsActive(bool active) {
+        var normalState = active && !firstPlayExperience;
+        base.setButtonsActive(normalState);
+
+        var state = active && firstPlayExperience;
+        backing.continueOnWin.gameObject.SetActive(state);
+        backing.continueOnLose.gameObject.SetActive(state);
+      }
+
+      Future<Unit> onFirstPlayExperienceButtonsActivated(bool won) {
+        backing.continueOnWin.transform.localScale = Vector3.zero;
+        backing.continueOnLose.transform.localScale = Vector3.zero;
+
+        var button = won ? backing.continueOnWin : backing.continueOnLose;
+        return Future<Unit>.async(promise => animateIn(button, () => {
+          setSinScaleActive(button, true);
+          promise.complete(F.unit);
+        }));
+      }
+
+      protected override Future<Unit> onButtonsActivated(bool won) =>
+        firstPlayExperience ? onFirstPlayExperienceButtonsActivated(won) : base.onButtonsActivated(won);
+    }
+  }
+}

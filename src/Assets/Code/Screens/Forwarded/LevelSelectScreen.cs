@@ -1,0 +1,37 @@
+using System;
+using Assets.Code.Models;
+using Assets.Code.Screens.Events;
+using Assets.Code.Screens.ScreenElements;
+using Assets.modules.screen_controller;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
+using UnityEngine;
+
+namespace Assets.Code.Screens.Forwarded {
+    [AdvancedInspector.AdvancedInspector(true)]
+    public class LevelSelectScreen : ScreenBehaviour {
+        [SerializeField] protected LevelSelectPanelBase levelSelectPanel;
+
+        public class Init : DefaultScreen, IDisposable, IUsableScreen<Assets.Code.Screens.enums.ScreensEnum>, GameUsableScreen, ScreensBinding.IWorldBoundedScreen {
+            private readonly LevelSelectScreen backing;
+            public virtual Observable<LevelId> levelStart => backing.levelSelectPanel.levelButtonClick;
+            public override GameObject gameObject => backing.gameObject;
+
+            public LevelSelectPanelBase levelSelectPanel { get { return backing.levelSelectPanel; } }
+
+            public virtual void Dispose() { }
+
+            public Init(LevelSelectScreen backing) : base(Assets.Code.Screens.enums.ScreensEnum.LevelSelect, null) {
+                this.backing = backing;
+            }
+
+            public Option<IScreenWithCoinsView> asScreenWithCoinsView => F.none_;
+            public void diposeWorldBoundedScreen() { }
+        }
+
+        public virtual Init createScreen(IObserver<ScreenEvent> eventStream, WorldModel world, Camera canvasCamera, IRxVal<ScreenPosition> mouse) {
+            return new Init(this);
+        }
+    }
+}

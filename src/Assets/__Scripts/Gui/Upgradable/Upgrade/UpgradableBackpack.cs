@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Minecraft/Upgradable/Backpack")]
+public class UpgradableBackpack : 
+  UpgradableSO<BackpackUpgradeData, BackpackUpgradeDataWithPrice> {
+  public override string preferencesKey { get; } = "backpack";
+}

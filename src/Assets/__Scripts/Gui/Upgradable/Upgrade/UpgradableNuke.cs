@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Minecraft/Upgradable/Nuke")]
+public class UpgradableNuke : UpgradableSO<NukeUpgradeData, NukeUpgradeDataWithPrice> {
+  public override string preferencesKey { get; } = "nuke";
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Code.Advanced {
+
+  public class AchievementStar : MonoBehaviour {
+
+  }
+}

@@ -1,0 +1,5 @@
+using com.tinylabproductions.TLPLib.ResourceReference;
+
+namespace Assets.Code.Cars.Customizable {
+  public class CarPartSpritesUIOverrideReference : ResourceReference<CarPartSpritesUIOverride> { }
+}
