@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Data;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,9 +1,9 @@
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Reactive;
 using JetBrains.Annotations;
 using UnityEngine;
-using com.beltelor.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Data;
 
 namespace Assets.Code.MiniGames {
   public class MiniGameSelectButton : MonoBehaviour {

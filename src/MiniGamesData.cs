@@ -1,6 +1,6 @@
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.unity_serialization;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.unity_serialization;
 using JetBrains.Annotations;
 using UnityEngine;
 

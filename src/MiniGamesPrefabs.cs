@@ -1,5 +1,5 @@
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Extensions;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 using System;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Reactive;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;

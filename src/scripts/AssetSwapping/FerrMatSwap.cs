@@ -1,5 +1,5 @@
 using Assets.Code;
-using com.beltelor.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Extensions;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Serialization;

@@ -2,14 +2,14 @@ using System.Collections.Generic;
 using System.Linq;
 using AdvancedInspector;
 using Assets.Code;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Logger;
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Logger;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Serialization;
-using static com.beltelor.TLPLib.Logger.Log;
+using static com.tinylabproductions.TLPLib.Logger.Log;
 
 namespace Code.AssetSwappers {
   public abstract class SwapBaseSimple<ElementArrayStruct, Element> : SwapBase {

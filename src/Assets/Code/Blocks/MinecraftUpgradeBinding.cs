@@ -1,10 +1,10 @@
 using Code.Blocks;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Components.sorting_layer;
-using com.beltelor.TLPLib.Components.ui;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Components.sorting_layer;
+using com.tinylabproductions.TLPLib.Components.ui;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Reactive;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;

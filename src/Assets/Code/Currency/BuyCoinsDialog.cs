@@ -5,18 +5,18 @@ using System.Linq;
 using DG.Tweening;
 using Assets.Code.Models;
 using Assets.Code.Screens.enums;
-using com.beltelor.LORVARELGame.AdNetworks;
-using com.beltelor.LORVARELGame.Purchases;
-using com.beltelor.LORVARELGame.tlpiab;
-using com.beltelor.LORVARELLib.Components;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.dispose;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.unity_serialization;
-using com.beltelor.LORVARELLib.validations;
+using com.tinylabproductions.TLPGame.AdNetworks;
+using com.tinylabproductions.TLPGame.Purchases;
+using com.tinylabproductions.TLPGame.tlpiab;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Concurrent;
+using com.tinylabproductions.TLPLib.dispose;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Logger;
+using com.tinylabproductions.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.unity_serialization;
+using com.tinylabproductions.TLPLib.validations;
 using JetBrains.Annotations;
 using Assets.modules.screen_controller;
 using UnityEngine;
@@ -48,7 +48,7 @@ namespace Assets.Code.Currency {
         Subject<Assets.Code.Init.PurchasesInitPartFKRs.BuyingCoins> coinButtonPressed,
         Action<VirtualCurrencyIAP> onPurchaseSuccess,
         IRxVal<bool> adsDisabled,
-        Future<LORVARELAds> adsF,
+        Future<TLPAds> adsF,
         GameCoinsModel gameCoins
       ) {
         var closeButton = backing.closeButton.value;

@@ -1,6 +1,6 @@
 using Code.Blocks.MinecraftUpgradables;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Extensions;
 using UnityEngine;
 
 namespace Code.Blocks.ConsumableItems {

@@ -1,7 +1,7 @@
-using com.beltelor.TLPGame.Configuration;
-using com.beltelor.TLPLib.Configuration;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPGame.Init;
+using com.tinylabproductions.TLPGame.Configuration;
+using com.tinylabproductions.TLPLib.Configuration;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPGame.Init;
 using Assets.Code.MiniGames;
 
 namespace Assets.Code.Configuration {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using com.beltelor.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Data;
 
 namespace Assets.Code.Currency {
   public class TimerData {

@@ -1,8 +1,8 @@
 using System;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,5 +1,5 @@
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.unity_serialization;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.unity_serialization;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -6,15 +6,15 @@ using Assets.Code.Screens.Events;
 using Assets.Code.Utils;
 using DG.Tweening;
 using JetBrains.Annotations;
-using com.beltelor.TLPLib.Components.dispose;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.dispose;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPLib.Pools;
-using com.beltelor.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Components.dispose;
+using com.tinylabproductions.TLPLib.Concurrent;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.dispose;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Logger;
+using com.tinylabproductions.TLPLib.Pools;
+using com.tinylabproductions.TLPLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Coins {

@@ -3,12 +3,12 @@ using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using Assets.modules.code_events.Events;
 using Code.Blocks.MinecraftUpgradables;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPLib.Tween.fun_tween.serialization.eases;
+using com.tinylabproductions.TLPLib.Concurrent;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Logger;
+using com.tinylabproductions.TLPLib.Tween.fun_tween.serialization.eases;
 using JetBrains.Annotations;
 using UnityEngine;
 

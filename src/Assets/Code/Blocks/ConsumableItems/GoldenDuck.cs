@@ -3,7 +3,7 @@ namespace Code.Blocks.ConsumableItems
     using global::Blocks.ConsumableItems;
     using JetBrains.Annotations;
     using MinecraftUpgradables;
-    using com.beltelor.TLPLib.Extensions;
+    using com.tinylabproductions.TLPLib.Extensions;
     using UnityEngine;
 
     public class GoldenDuck : Block

@@ -8,8 +8,8 @@ namespace Code.Blocks.MinecraftUpgradables
     using global::Blocks.Placeables;
     using global::Blocks.Placeables.Upgradables;
     using global::Blocks.PowerTools;
-    using com.beltelor.TLPLib.Collection;
-    using com.beltelor.TLPLib.Reactive;
+    using com.tinylabproductions.TLPLib.Collection;
+    using com.tinylabproductions.TLPLib.Reactive;
     using UnityEngine;
     using util.lazy_file;
     using static ConsumableItems.GoldenDuckUpgradeData;

@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Functional;
 using JetBrains.Annotations;
 using Assets.Code.Cars.assets;
 using Spine.Unity;

@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using AdvancedInspector;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Tween.fun_tween.serialization.manager;
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Tween.fun_tween.serialization.manager;
 using Assets.modules.module_sounds;
 using JetBrains.Annotations;
 using UnityEngine;

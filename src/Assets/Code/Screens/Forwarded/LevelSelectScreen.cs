@@ -3,9 +3,9 @@ using Assets.Code.Models;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.ScreenElements;
 using Assets.modules.screen_controller;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Forwarded {

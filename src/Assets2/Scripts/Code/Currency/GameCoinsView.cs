@@ -2,14 +2,14 @@ using System;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
-using com.beltelor.TLPGame.Init.travel;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.binding.Unity;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Components.dispose;
+using com.tinylabproductions.TLPGame.Init.travel;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.binding.Unity;
+using com.tinylabproductions.TLPLib.Concurrent;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Components.dispose;
 
 namespace Assets.Code.Currency {
   public class GameCoinsView : MonoBehaviour {

@@ -1,5 +1,5 @@
 namespace Assets.Code.Screens {
-  using com.beltelor.LORVARELLib.Functional;
+  using com.tinylabproductions.TLPLib.Functional;
   using enums;
   using Unlock;
 

@@ -6,16 +6,16 @@ namespace Assets.Code.Screens {
   using System.Linq;
   using Ads.GreedyGame;
   using AdvancedInspector;
-  using com.beltelor.LORVARELGame.Analytics;
-  using com.beltelor.LORVARELGame.Configuration;
-  using com.beltelor.LORVARELGame.Init;
-  using com.beltelor.LORVARELLib.Components;
-  using com.beltelor.LORVARELLib.Concurrent;
-  using com.beltelor.LORVARELLib.Data;
-  using com.beltelor.LORVARELLib.Data.typeclasses;
-  using com.beltelor.LORVARELLib.Extensions;
-  using com.beltelor.LORVARELLib.Functional;
-  using com.beltelor.LORVARELLib.Reactive;
+  using com.tinylabproductions.TLPGame.Analytics;
+  using com.tinylabproductions.TLPGame.Configuration;
+  using com.tinylabproductions.TLPGame.Init;
+  using com.tinylabproductions.TLPLib.Components;
+  using com.tinylabproductions.TLPLib.Concurrent;
+  using com.tinylabproductions.TLPLib.Data;
+  using com.tinylabproductions.TLPLib.Data.typeclasses;
+  using com.tinylabproductions.TLPLib.Extensions;
+  using com.tinylabproductions.TLPLib.Functional;
+  using com.tinylabproductions.TLPLib.Reactive;
   using DG.Tweening;
   using enums;
   using EnumerableExt;
@@ -29,7 +29,7 @@ namespace Assets.Code.Screens {
   using UnityEngine.UI;
 
   public class StartScreen : ScreenBehaviour {
-    public static void openUrl(string url, LORVARELAnalytics analytics) {
+    public static void openUrl(string url, TLPAnalytics analytics) {
       Application.OpenURL(url);
       analytics.report(new AE_LinkClicked(url));
     }
@@ -63,7 +63,7 @@ namespace Assets.Code.Screens {
       readonly IRxRef<bool> activeXPromoSidebar = RxRef.a(false);
 
       bool firstEnable = true;
-      com.beltelor.LORVARELLib.Concurrent.Coroutine xPromoAnimCoroutine;
+      com.tinylabproductions.TLPLib.Concurrent.Coroutine xPromoAnimCoroutine;
 
       public Option<IScreenWithCoinsView> asScreenWithCoinsView {
         get { return F.none_; }
@@ -85,7 +85,7 @@ namespace Assets.Code.Screens {
 
       public Init(
         StartScreen backing, IDelayedInitSubsystem<TLPXPromoStatefulConfig> lorvarelXPromoConfig,
-        Option<LogoUIBinding> logoUiPrefab, Sprite playIcon, com.beltelor.LORVARELLib.Reactive.IObserver<ScreenEvent> eventStream,
+        Option<LogoUIBinding> logoUiPrefab, Sprite playIcon, com.tinylabproductions.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
         Option<GreedyGamePromotion.Init> ggPromotion, Option<CreateMiniGameButton> createMiniGamesButtonFn,
         UnlockedFeatures unlockedFeatures)
       : base(ScreensEnum.Start) {

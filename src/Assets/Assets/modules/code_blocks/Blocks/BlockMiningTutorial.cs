@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Serialization;
 
 namespace Code.Blocks {
-[System.Serializable] public class UnityOptionBlockMiningTutorial : com.beltelor.LORVARELLib.unity_serialization.UnityOption<BlockMiningTutorial>
+[System.Serializable] public class UnityOptionBlockMiningTutorial : com.tinylabproductions.TLPLib.unity_serialization.UnityOption<BlockMiningTutorial>
 {
 }
 }

@@ -1,11 +1,11 @@
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
-using com.beltelor.LORVARELLib.concurrent;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Components.Interfaces;
-using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.unity_serialization;
-using com.beltelor.LORVARELLib.validations;
+using com.tinylabproductions.TLPLib.concurrent;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.unity_serialization;
+using com.tinylabproductions.TLPLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 
@@ -55,7 +55,7 @@ namespace Code.Blocks
         public PlaceWithEvents[] placesWithEvents => _placesWithEvents;
     }
 
-    [System.Serializable] public class UnityOptionBlockPlacingTutorial : com.beltelor.LORVARELLib.unity_serialization.UnityOption<BlockPlacingTutorial>
+    [System.Serializable] public class UnityOptionBlockPlacingTutorial : com.tinylabproductions.TLPLib.unity_serialization.UnityOption<BlockPlacingTutorial>
     {
     }
 }

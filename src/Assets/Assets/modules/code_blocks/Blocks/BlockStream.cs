@@ -1,11 +1,11 @@
 using System;
-using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Components.Interfaces;
 
 namespace Code.Blocks {
 public class BlockStream : UnityEngine.MonoBehaviour, IMB_OnDisable, IMB_OnEnable
 {
     
-    public static readonly com.beltelor.LORVARELLib.Data.ActiveInstanceTracker<BlockStream> instances = new com.beltelor.LORVARELLib.Data.ActiveInstanceTracker<BlockStream>();
+    public static readonly com.tinylabproductions.TLPLib.Data.ActiveInstanceTracker<BlockStream> instances = new com.tinylabproductions.TLPLib.Data.ActiveInstanceTracker<BlockStream>();
 
     [UnityEngine.SerializeField] private Block spawn;
 

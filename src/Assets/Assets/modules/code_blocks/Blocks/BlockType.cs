@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.unity_serialization;
-using com.beltelor.LORVARELLib.Utilities;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.unity_serialization;
+using com.tinylabproductions.TLPLib.Utilities;
 using AdvancedInspector;
 using JetBrains.Annotations;
 using UnityEngine;
@@ -33,7 +33,7 @@ public abstract class BlockType : UnityEngine.ScriptableObject, OnObjectValidate
     [UnityEngine.SerializeField] private uint _costToPlace = 1;
     [UnityEngine.SerializeField] [Help(HelpType.Info, "How many blocks can you have in your inventory.\n\nThis is here, because when you mine a mineable block you might get another kind of block instead of the one you just mined.")] private uint _maxSizeInInventory = 20;
     
-    public System.Collections.Generic.IEnumerable<com.beltelor.LORVARELLib.Data.ErrorMsg> 
+    public System.Collections.Generic.IEnumerable<com.tinylabproductions.TLPLib.Data.ErrorMsg> 
     onObjectValidate(UnityEngine.Object containingComponent)
     {
         if (_baseBlock.blockType != this)

@@ -1,1 +1,1 @@
-namespace Code.Blocks { [System.Serializable] public class UnityOptionParticleSystem : com.beltelor.LORVARELLib.unity_serialization.UnityOption<UnityEngine.ParticleSystem> { } }
+namespace Code.Blocks { [System.Serializable] public class UnityOptionParticleSystem : com.tinylabproductions.TLPLib.unity_serialization.UnityOption<UnityEngine.ParticleSystem> { } }
