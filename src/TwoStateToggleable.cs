@@ -1,12 +1,12 @@
 using System;
 using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace Assets.Code.MiniGames {
+  using com.tinylabproductions.TLPLib.Reactive;
   [RequireComponent(typeof(Collider))]
   public sealed class TwoStateToggleable : MonoBehaviour, IPointerClickHandler {
     [NotNull] [SerializeField] DOTweenAnimation _transitionForward;

@@ -8,7 +8,6 @@ using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.dispose;
 using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,6 +16,7 @@ using Image = UnityEngine.UI.Image;
 using SwipeDirection = com.tinylabproductions.TLPLib.Components.Swiping.SwipeDirection;
 
 namespace Code.Blocks {
+  using com.tinylabproductions.TLPLib.Reactive;
   public class BlockInventory : MonoBehaviour {
     
     [SerializeField, NotNull] private BlockInventoryCarousel slotCarousel;

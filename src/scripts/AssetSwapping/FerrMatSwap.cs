@@ -1,7 +1,6 @@
 using Assets.Code;
 using com.tinylabproductions.TLPLib.Extensions;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Serialization;
 
 namespace Code.AssetSwappers {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets.Code;
 using Assets.modules.module_sounds;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace Code.AssetSwappers {
   public class SoundOnTriggerSwapped : SwapBaseSimple<WorldBindingLevelPart.SoundInfoArray, SoundInfo> {

@@ -7,7 +7,6 @@ using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Logger;
 using JetBrains.Annotations;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Serialization;
 using static com.tinylabproductions.TLPLib.Logger.Log;
 

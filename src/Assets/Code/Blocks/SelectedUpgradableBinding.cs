@@ -6,7 +6,6 @@ using Code.Blocks;
 using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Reactive;
-using com.tinylabproductions.TLPLib.UI;
 using com.tinylabproductions.TLPLib.Utilities;
 
 namespace Assets.Code.Blocks {

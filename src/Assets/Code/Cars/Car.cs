@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using AdvancedInspector;
-using Assets.code.settings;
-using Assets.Code.Extensions;
 using Assets.Code.level;
-using Assets.Code.unity_setting_handles;
+using unity_setting_handles;
 using Assets.Code.Utils;
 using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;

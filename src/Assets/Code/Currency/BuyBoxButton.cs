@@ -7,9 +7,9 @@ using com.tinylabproductions.TLPLib.Components.dispose;
 using com.tinylabproductions.TLPLib.dispose;
 using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
 
 namespace Assets.Code.Currency {
+  using com.tinylabproductions.TLPLib.Reactive;
   public class BuyBoxButton : MonoBehaviour {
     [UnityEngine.SerializeField, NotNull] DOTweenAnimation grayBoxRotateAnimation;
     [UnityEngine.SerializeField, NotNull] DOTweenAnimation[] enabledBoxAnimations;

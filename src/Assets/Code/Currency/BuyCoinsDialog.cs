@@ -14,7 +14,6 @@ using com.tinylabproductions.TLPLib.dispose;
 using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;
 using com.tinylabproductions.TLPLib.Logger;
-using com.tinylabproductions.TLPLib.Reactive;
 using com.tinylabproductions.TLPLib.unity_serialization;
 using com.tinylabproductions.TLPLib.validations;
 using JetBrains.Annotations;
@@ -25,6 +24,7 @@ using UnityEngine.UI;
 using Convert = System.Convert;
 
 namespace Assets.Code.Currency {
+  using com.tinylabproductions.TLPLib.Reactive;
   public class BuyCoinsDialogBinding : MonoBehaviour {
     [NotNull, SerializeField, FormerlySerializedAs("buyCoinsButtons"), NonEmpty]
     List<BuyCoinsButton> _buyCoinsButtons;

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Assets.modules.module_sounds;
-using Assets.Code.Ui.Localized;
 using Assets.Code.Utils;
 using AdvancedInspector;
 using com.tinylabproductions.TLPLib.Functional;

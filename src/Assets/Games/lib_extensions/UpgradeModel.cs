@@ -64,4 +64,8 @@ namespace Code.Blocks {
       );
     }
   }
+  public static class UpgradeModel {
+    public static UpgradeModel<D, P> a<D, P>(IUpgradable<D, P> upgradable)
+    where D : UpgradeDataWithVisual where P : LevelData<D> => UpgradeModel<D, P>.a(upgradable);
+  }
 }

@@ -14,10 +14,10 @@ using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;
 using com.tinylabproductions.TLPLib.Logger;
 using com.tinylabproductions.TLPLib.Pools;
-using com.tinylabproductions.TLPLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Coins {
+  using com.tinylabproductions.TLPLib.Reactive;
   public class BuyCoinsScreen : ScreenBehaviour {
     [SerializeField, NotNull] CoinTransferBinding coinTransferBinding;
     [NotNull, SerializeField] RectTransform spinningShine;

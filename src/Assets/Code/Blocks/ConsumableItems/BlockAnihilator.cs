@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Diagnostics.CodeAnalysis;
 using Assets.modules.code_events.Events;
 using Code.Blocks.MinecraftUpgradables;
 using com.tinylabproductions.TLPLib.Concurrent;

@@ -1,6 +1,5 @@
 namespace Code.Blocks.ConsumableItems
 {
-    using global::Blocks.ConsumableItems;
     using JetBrains.Annotations;
     using MinecraftUpgradables;
     using com.tinylabproductions.TLPLib.Extensions;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Assets.modules.code_events.Events;
 using Code.Blocks.MinecraftUpgradables;

@@ -3,21 +3,9 @@ namespace Code.Blocks.MinecraftUpgradables
     using System;
     using System.Collections.Generic;
     using System.Collections.Immutable;
-    using global::Blocks.ConsumableItems;
-    using global::Blocks.Explosives;
-    using global::Blocks.Placeables;
-    using global::Blocks.Placeables.Upgradables;
-    using global::Blocks.PowerTools;
     using com.tinylabproductions.TLPLib.Collection;
     using com.tinylabproductions.TLPLib.Reactive;
     using UnityEngine;
-    using util.lazy_file;
-    using static ConsumableItems.GoldenDuckUpgradeData;
-    using static ConsumableItems.ItemBombUpgradeData;
-    using static ConsumableItems.TurretUpgradeData;
-    using static Explosives.DrillUpgradeData;
-    using static Explosives.NukeUpgradeData;
-    using static Explosives.TntUpgradeData;
 
     public class MinecraftUpgradeModels
     {

@@ -5,7 +5,6 @@ using AdvancedInspector;
 using com.tinylabproductions.TLPGame;
 using com.tinylabproductions.TLPLib.Logger;
 using com.tinylabproductions.TLPLib.ResourceReference;
-using Assets.Code.sprites;
 using com.tinylabproductions.TLPLib.Functional;
 using com.tinylabproductions.TLPLib.unity_serialization;
 using com.tinylabproductions.TLPLib.validations;
@@ -14,7 +13,6 @@ using UnityEngine;
 using UnityEngine.Serialization;
 
 namespace Assets.Code.Cars.Customizable {
-  using sprites;
 
   public abstract class CarPartBinding : ScriptableObject {
     #region Serialized data

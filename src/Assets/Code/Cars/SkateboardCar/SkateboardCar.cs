@@ -2,7 +2,7 @@ using System;
 using static Assets.Code.BaseCar;
 using Assets.Code.Utils;
 using AdvancedInspector;
-using Assets.Code.WorldBinding;
+using static Assets.Code.WorldBinding;
 using JetBrains.Annotations;
 using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;

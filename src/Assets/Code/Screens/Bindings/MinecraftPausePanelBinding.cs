@@ -16,14 +16,13 @@ using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.dispose;
 using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
 using com.tinylabproductions.TLPLib.Tween.fun_tween;
 using JetBrains.Annotations;
-using TLPStubs;
 using UnityEngine;
 using static com.tinylabproductions.TLPLib.Tween.fun_tween.TweenOps;
 
 namespace Assets.Code.Screens.Bindings {
+  using com.tinylabproductions.TLPLib.Reactive;
 
   /// <summary>
   /// Binding for <see cref="PausePanelBinding"/> with minecraft upgrades.
@@ -78,7 +77,7 @@ namespace Assets.Code.Screens.Bindings {
 
       public Init(
         MinecraftPausePanelBinding backing,
-        MinecraftUpgradables.MinecraftUpgradeModels upgradeModels,
+        global::Code.Blocks.MinecraftUpgradables.MinecraftUpgradeModels upgradeModels,
         IScreen<ScreensEnum> playScreen, BuyCoinsDialog createBuyCoinsDialog,
         GameCoinsModel gameCoins, IRxVal<bool> showNoAdsButton, IObserver<ScreenEvent> eventStream,
         Option<ITLPIAB> iab

@@ -7,33 +7,24 @@ using Assets.Code.Models;
 using Assets.Code.Screens.Events;
 using Assets.Code.Settings;
 using Assets.Code.Utils;
-using Assets.Code.Utils.CameraBlur;
 using Assets.modules.screen_controller;
 using Assets.modules.module_sounds;
-using Assets.modules.sounds.Code.Songs;
 using CarMigration;
 using com.tinylabproductions.TLPGame;
 using com.tinylabproductions.TLPGame.Analytics;
-using com.tinylabproductions.TLPGame.Analytics.c;
 using com.tinylabproductions.TLPGame.AdNetworks;
-using com.tinylabproductions.TLPGame.mono;
-using com.tinylabproductions.TLPGame.prefs;
-using com.tinylabproductions.TLPGame.prefs.impl;
-using com.tinylabproductions.TLPGame.serializer;
-using com.tinylabproductions.TLPGame.serializer.impl;
-using com.tinylabproductions.TLPLib.Async;
 using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Concurrent;
 using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;
 using com.tinylabproductions.TLPLib.Logger;
-using com.tinylabproductions.TLPLib.Reactive;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Serialization;
 
 namespace Assets.Code.Screens.Forwarded {
+  using com.tinylabproductions.TLPLib.Reactive;
   public abstract class LevelFinishedScreenNormal : LevelFinishedScreenBase {
     [SerializeField, NotNull] protected UIClickForwarder continueOnWin;
     [SerializeField, NotNull] protected UIClickForwarder continueOnLose;

@@ -5,10 +5,10 @@ using Assets.Code.Screens.ScreenElements;
 using Assets.modules.screen_controller;
 using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Forwarded {
+    using com.tinylabproductions.TLPLib.Reactive;
     [AdvancedInspector.AdvancedInspector(true)]
     public class LevelSelectScreen : ScreenBehaviour {
         [SerializeField] protected LevelSelectPanelBase levelSelectPanel;

@@ -1,5 +1,4 @@
 using Assets.modules.code_events.Events;
-using Assets.modules.external.tablet.scripts;
 using AdvancedInspector;
 using com.tinylabproductions.TLPLib.Components;
 using JetBrains.Annotations;

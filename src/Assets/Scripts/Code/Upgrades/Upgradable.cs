@@ -11,7 +11,7 @@ public interface IUpgradable {
     string preferencesKey { get; }
 }
 
-public interface IUpgradable<out Data, out DataWithPrice> : IUpgradable
+public interface IUpgradable<Data, DataWithPrice> : IUpgradable
 where DataWithPrice: LevelData<Data> {
     Data initialValue { get; }
     ImmutableList<DataWithPrice> levels { get; }

@@ -2,16 +2,15 @@ using System;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
-using com.tinylabproductions.TLPGame.Init.travel;
 using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.Reactive;
 using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.binding.Unity;
-using com.tinylabproductions.TLPLib.Concurrent;
 using com.tinylabproductions.TLPLib.Functional;
 using com.tinylabproductions.TLPLib.Components.dispose;
 
 namespace Assets.Code.Currency {
+  using com.tinylabproductions.TLPLib.Concurrent;
+  using com.tinylabproductions.TLPLib.Reactive;
   public class GameCoinsView : MonoBehaviour {
     [SerializeField, NotNull] private Image gameCoinImage;
     [SerializeField, NotNull] private Text currencyText;

@@ -1,4 +1,3 @@
-using System;
 using Assets.Code.Models;
 using Code.Blocks;
 using com.tinylabproductions.TLPLib.Components;
@@ -11,8 +10,6 @@ using com.tinylabproductions.TLPLib.Reactive;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
-using static Assets.Code.Extensions.unity;
-using static com.tinylabproductions.TLPLib.Extensions.ListExts;
 using Object = UnityEngine.Object;
 
 namespace Assets.Code.Blocks {
@@ -33,7 +30,7 @@ namespace Assets.Code.Blocks {
       public IObservable<UpgradeModel<UpgradeDataWithVisual, LevelData<UpgradeDataWithVisual>>> purchasedConsumable => _purchasedConsumable;
 
       public Init(
-        MinecraftUpgradesAndConsumablesBinding backing, MinecraftUpgradables.MinecraftUpgradeModels upgradeModels, 
+        MinecraftUpgradesAndConsumablesBinding backing, global::Code.Blocks.MinecraftUpgradables.MinecraftUpgradeModels upgradeModels, 
         GameCoinsModel gameCoins, MinecraftColorsSO minecraftColors
       ) {
         var selectedUpgradeModel = RxRef.a(upgradeModels.tools[0]);

@@ -18,7 +18,6 @@ namespace Assets.Code.Screens {
   using com.tinylabproductions.TLPLib.Reactive;
   using DG.Tweening;
   using enums;
-  using EnumerableExt;
   using Events;
   using Init;
   using JetBrains.Annotations;

@@ -1,6 +1,5 @@
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
-using com.tinylabproductions.TLPLib.concurrent;
 using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.Components.Interfaces;
 using com.tinylabproductions.TLPLib.Reactive;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Assets.modules.code_events.Attributes;
 using Assets.modules.code_events.Events;
 using AdvancedInspector;
 using JetBrains.Annotations;

@@ -1,7 +1,6 @@
 using com.tinylabproductions.TLPLib.Components.Interfaces;
 using com.tinylabproductions.TLPLib.Data;
 using UnityEngine;
-using static Assets.Code.Extensions.unity;
 
 namespace Assets.Code.Ads.GreedyGame {
   public class GreedyGameEnableGameObjectOnActivePromotion : MonoBehaviour, IMB_OnEnable, IMB_OnDisable {

@@ -1,6 +1,5 @@
 using AdvancedInspector;
 using Assets.Code.data.items;
-using Assets.Code.utils;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,0 +1,10 @@
+// The game's creature: a spawned character; turrets aim at its body.
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Code.Blocks {
+  public class Creature : MonoBehaviour {
+    [SerializeField, NotNull] Transform _bodyTransform;
+    public Transform bodyTransform => _bodyTransform;
+  }
+}

@@ -1,0 +1,9 @@
+// The game's outline UI effect around upgrade icons: holds its colour (no rendering).
+using UnityEngine;
+
+namespace Code.Blocks {
+  public class SuperOutline : MonoBehaviour {
+    [SerializeField] Color _effectColor = Color.black;
+    public Color effectColor { get => _effectColor; set => _effectColor = value; }
+  }
+}

@@ -1,0 +1,12 @@
+// The game's result of a finished level in the normal game type.
+namespace Assets.Code.GameType {
+  public class LevelCompletedCommonData {
+    public readonly bool levelWon;
+    public LevelCompletedCommonData(bool levelWon) { this.levelWon = levelWon; }
+  }
+
+  public class LevelCompletedNormalData {
+    public readonly LevelCompletedCommonData commonData;
+    public LevelCompletedNormalData(LevelCompletedCommonData commonData) { this.commonData = commonData; }
+  }
+}

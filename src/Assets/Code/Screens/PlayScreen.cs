@@ -1,0 +1,37 @@
+// The game's play screen: tells the objects waiting for it (e.g. native ads) when it has been initialised.
+using System;
+using System.Collections.Generic;
+using Assets.Code.Screens.enums;
+using com.tinylabproductions.TLPLib.Functional;
+using UnityEngine;
+
+namespace Assets.Code.Screens {
+  public class PlayScreen : ScreenBehaviour {
+    static Init current;
+    static readonly List<Action<Init>> waiting = new List<Action<Init>>();
+
+    public static void onPlayScreenInitialized(Action<Init> act) {
+      if (current != null) act(current);
+      else waiting.Add(act);
+    }
+
+    public class Init : DefaultScreen, GameUsableScreen {
+      readonly PlayScreen backing;
+
+      public Init(PlayScreen backing) : base(ScreensEnum.Play) {
+        this.backing = backing;
+        current = this;
+        var toRun = waiting.ToArray();
+        waiting.Clear();
+        foreach (var act in toRun) act(this);
+      }
+
+      public override GameObject gameObject => backing.gameObject;
+      public Option<IScreenWithCoinsView> asScreenWithCoinsView => Option<IScreenWithCoinsView>.None;
+
+      public void Dispose() {
+        if (current == this) current = null;
+      }
+    }
+  }
+}

@@ -1,0 +1,11 @@
+// The game's world-level car trick ("sick") audio asset and its optional serialized reference.
+using System;
+using com.tinylabproductions.TLPLib.unity_serialization;
+using UnityEngine;
+
+namespace Assets.Code.Cars.assets {
+  public class SickCarAudioData : ScriptableObject {}
+
+  [Serializable]
+  public class CarAudioSickDataSOOption : UnityOption<SickCarAudioData> {}
+}

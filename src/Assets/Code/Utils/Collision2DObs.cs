@@ -1,0 +1,13 @@
+// The game's collision observer: turns the collision messages of its GameObject into a stream.
+using com.tinylabproductions.TLPLib.Reactive;
+using UnityEngine;
+
+namespace Assets.Code.Utils {
+  public class Collision2DObs : MonoBehaviour {
+    readonly Subject<Collision2D> _collisionEnterStay = new Subject<Collision2D>();
+    public IObservable<Collision2D> collisionEnterStay => _collisionEnterStay;
+
+    void OnCollisionEnter2D(Collision2D collision) => _collisionEnterStay.push(collision);
+    void OnCollisionStay2D(Collision2D collision) => _collisionEnterStay.push(collision);
+  }
+}

@@ -1,0 +1,20 @@
+// The game's car audio: the looping clip the car's animations choose; no clip silences it.
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.Cars.assets {
+  public class CarAudioPlayer : MonoBehaviour {
+    [SerializeField, NotNull] AudioSource _source;
+
+    public void changeAudioClip(AudioClip clip, bool restartIfSame) {
+      if (!clip) {
+        _source.Stop();
+        return;
+      }
+      if (_source.clip == clip && _source.isPlaying && !restartIfSame) return;
+      _source.clip = clip;
+      _source.loop = true;
+      _source.Play();
+    }
+  }
+}

@@ -1,0 +1,16 @@
+// The game's CodeEvent: an event a designer attaches to a component; invoke() on an array runs each in order.
+using UnityEngine;
+
+namespace Assets.modules.code_events.Events {
+  public abstract class CodeEvent : MonoBehaviour {
+    public static readonly CodeEvent[] empty = new CodeEvent[0];
+
+    public abstract void invoke();
+  }
+
+  public static class CodeEventExts {
+    public static void invoke(this CodeEvent[] events) {
+      foreach (var e in events) e.invoke();
+    }
+  }
+}

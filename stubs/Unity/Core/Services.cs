@@ -1,0 +1,61 @@
+// Stand-in for Unity's Input (keys set by the host), PlayerPrefs (in memory), Debug (to Console), Gizmos (nothing), Application, Resources, WWW (no network).
+using System;
+using System.Collections.Generic;
+namespace UnityEngine {
+  public enum KeyCode { None = 0, R = 114, Mouse0 = 323 }
+
+  public static class Input {
+    static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), last = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+    internal static void set(KeyCode k, bool isDown) { if (isDown) held.Add(k); else held.Remove(k); }
+    internal static void beginFrame() {
+      down.Clear();
+      foreach (var k in held) if (!last.Contains(k)) down.Add(k);
+      last.Clear(); last.UnionWith(held);
+    }
+    internal static void reset() { held.Clear(); last.Clear(); down.Clear(); }
+    public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+    public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
+  }
+
+  public static class PlayerPrefs {
+    static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+    static T get<T>(string key, T defaultValue) => values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
+    public static int GetInt(string key, int defaultValue = 0) => get(key, defaultValue);
+    public static float GetFloat(string key, float defaultValue = 0f) => get(key, defaultValue);
+    public static string GetString(string key, string defaultValue = "") => get(key, defaultValue);
+    public static void SetInt(string key, int value) => values[key] = value;
+    public static void SetFloat(string key, float value) => values[key] = value;
+    public static void SetString(string key, string value) => values[key] = value;
+    public static bool HasKey(string key) => values.ContainsKey(key);
+    public static void DeleteKey(string key) => values.Remove(key);
+    public static void DeleteAll() => values.Clear();
+    public static void Save() { }
+  }
+
+  public static class Debug {
+    public static void Log(object message, Object context = null) => Console.WriteLine(message);
+    public static void LogWarning(object message, Object context = null) => Console.WriteLine("Warning: " + message);
+    public static void LogError(object message, Object context = null) => Console.WriteLine("Error: " + message);
+    public static void LogException(Exception exception, Object context = null) => Console.WriteLine("Exception: " + exception);
+    public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
+  }
+
+  public static class Gizmos {
+    public static void DrawLine(Vector3 from, Vector3 to) { }
+  }
+
+  public static class Application {
+    public static bool isPlaying => true;
+    public static bool isEditor => false;
+    public static void OpenURL(string url) => Console.WriteLine("Application.OpenURL: " + url);
+  }
+
+  public sealed class WWW {
+    public WWW(string url) { }
+  }
+
+  public static class Resources {
+    internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+    public static T Load<T>(string path) where T : Object => assets.TryGetValue(path, out var a) ? a as T : null;
+  }
+}

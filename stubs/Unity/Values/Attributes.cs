@@ -1,0 +1,50 @@
+// Stand-in for Unity's editor/serialization attributes: plain attributes holding their arguments, no behaviour.
+using System;
+
+namespace UnityEngine {
+  [AttributeUsage(AttributeTargets.Field)]
+  public sealed class SerializeField : Attribute { }
+
+  [AttributeUsage(AttributeTargets.Field)]
+  public sealed class HideInInspector : Attribute { }
+
+  [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+  public class HeaderAttribute : Attribute {
+    public readonly string header;
+    public HeaderAttribute(string header) { this.header = header; }
+  }
+
+  [AttributeUsage(AttributeTargets.Field)]
+  public sealed class RangeAttribute : Attribute {
+    public readonly float min, max;
+    public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+  }
+
+  [AttributeUsage(AttributeTargets.Field)]
+  public class TooltipAttribute : Attribute {
+    public readonly string tooltip;
+    public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+  }
+
+  [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+  public sealed class RequireComponent : Attribute {
+    public readonly Type[] types;
+    public RequireComponent(params Type[] types) { this.types = types; }
+  }
+
+  [AttributeUsage(AttributeTargets.Class)]
+  public sealed class CreateAssetMenuAttribute : Attribute {
+    public string menuName { get; set; }
+  }
+
+  [AttributeUsage(AttributeTargets.Class)]
+  public sealed class ExecuteInEditMode : Attribute { }
+}
+
+namespace UnityEngine.Serialization {
+  [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+  public class FormerlySerializedAsAttribute : Attribute {
+    public string oldName { get; }
+    public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
+  }
+}

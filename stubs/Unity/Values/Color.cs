@@ -1,0 +1,31 @@
+// Stand-in for Unity's Color / Color32: RGBA values with Unity's conversions between them.
+using System;
+
+namespace UnityEngine {
+  [Serializable]
+  public struct Color : IEquatable<Color> {
+    public float r, g, b, a;
+    public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+    public Color(float r, float g, float b) : this(r, g, b, 1) { }
+
+    public static Color white => new Color(1, 1, 1, 1);
+    public static Color black => new Color(0, 0, 0, 1);
+    public static Color clear => new Color(0, 0, 0, 0);
+
+    public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
+    public override bool Equals(object o) => o is Color c && Equals(c);
+    public override int GetHashCode() => HashCode.Combine(r, g, b, a);
+    public override string ToString() => FormattableString.Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})");
+  }
+
+  [Serializable]
+  public struct Color32 {
+    public byte r, g, b, a;
+    public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+    static byte toByte(float f) => (byte) Math.Round(Mathf.Clamp01(f) * 255f);
+    public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+    public static implicit operator Color32(Color c) => new Color32(toByte(c.r), toByte(c.g), toByte(c.b), toByte(c.a));
+    public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
+  }
+}
