@@ -1,20 +1,26 @@
-// Stand-in for Unity's Input (keys set by the host), PlayerPrefs (in memory), Debug (to Console), Gizmos (nothing), Application, Resources, WWW (no network).
+// Stand-in for Unity's Input (keys set by the host), PlayerPrefs (in memory), Debug (to Console), Gizmos (nothing), Application, Resources, TextAsset, WWW (no network).
 using System;
 using System.Collections.Generic;
 namespace UnityEngine {
-  public enum KeyCode { None = 0, R = 114, Mouse0 = 323 }
+  public enum KeyCode { None = 0, R = 114, RightArrow = 275, LeftArrow = 276, Mouse0 = 323 }
 
   public static class Input {
-    static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), last = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+    static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), last = new HashSet<KeyCode>(),
+      down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
     internal static void set(KeyCode k, bool isDown) { if (isDown) held.Add(k); else held.Remove(k); }
     internal static void beginFrame() {
-      down.Clear();
+      down.Clear(); up.Clear();
       foreach (var k in held) if (!last.Contains(k)) down.Add(k);
+      foreach (var k in last) if (!held.Contains(k)) up.Add(k);
       last.Clear(); last.UnionWith(held);
     }
-    internal static void reset() { held.Clear(); last.Clear(); down.Clear(); }
+    internal static void reset() { held.Clear(); last.Clear(); down.Clear(); up.Clear(); mousePosition = Vector3.zero; }
+    public static Vector3 mousePosition { get; internal set; }
+    public static bool GetKey(KeyCode key) => held.Contains(key);
     public static bool GetKeyDown(KeyCode key) => down.Contains(key);
     public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
+    public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
+    public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
   }
 
   public static class PlayerPrefs {
@@ -48,6 +54,11 @@ namespace UnityEngine {
     public static bool isPlaying => true;
     public static bool isEditor => false;
     public static void OpenURL(string url) => Console.WriteLine("Application.OpenURL: " + url);
+  }
+
+  public class TextAsset : Object {
+    public TextAsset(string text) { this.text = text; }
+    public string text { get; }
   }
 
   public sealed class WWW {

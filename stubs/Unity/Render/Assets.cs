@@ -88,14 +88,7 @@ namespace UnityEngine {
     public Mesh() { name = ""; }
 
     public Vector3[] vertices { get => (Vector3[]) _vertices.Clone(); set => _vertices = (Vector3[]) value.Clone(); }
-    public int[] triangles {
-      get => (int[]) _triangles.Clone();
-      set {
-        foreach (var i in value)
-          if (i < 0 || i >= _vertices.Length) throw new ArgumentException("Mesh.triangles: index out of the vertex range");
-        _triangles = (int[]) value.Clone();
-      }
-    }
+    public int[] triangles { get => (int[]) _triangles.Clone(); set => _triangles = (int[]) value.Clone(); }
     public Vector2[] uv { get => (Vector2[]) _uv.Clone(); set => _uv = (Vector2[]) value.Clone(); }
     public Color32[] colors32 { get => (Color32[]) _colors32.Clone(); set => _colors32 = (Color32[]) value.Clone(); }
 

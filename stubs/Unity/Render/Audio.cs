@@ -14,11 +14,10 @@ namespace UnityEngine {
 
   public class AudioSource : Behaviour {
     bool playing;
-    float startTime;
+    float startTime, _volume = 1;
 
     public AudioClip clip;
     public bool loop;
-    float _volume = 1;
     public float volume { get => _volume; set => _volume = Mathf.Clamp01(value); }
 
     public bool isPlaying => playing && clip && (loop || Time.time - startTime < clip.length);

@@ -42,7 +42,7 @@ namespace com.tinylabproductions.TLPLib.Components.Forwarders {
 }
 
 namespace com.tinylabproductions.TLPLib.Components.Swiping {
-  public enum SwipeDirection : byte { Left, Right, Up, Down }
+  public enum SwipeDirection : byte { Left, Right }
 
   public class SwipeMonoBehaviour : MonoBehaviour, IBeginDragHandler, IEndDragHandler {
     [SerializeField] float minSwipeDistance = 50;
@@ -55,12 +55,8 @@ namespace com.tinylabproductions.TLPLib.Components.Swiping {
 
     public void OnEndDrag(PointerEventData eventData) {
       var d = eventData.position - start;
-      if (d.magnitude < minSwipeDistance) return;
-      _swipe.push(
-        Mathf.Abs(d.x) >= Mathf.Abs(d.y)
-          ? (d.x > 0 ? SwipeDirection.Right : SwipeDirection.Left)
-          : (d.y > 0 ? SwipeDirection.Up : SwipeDirection.Down)
-      );
+      if (Mathf.Abs(d.x) < minSwipeDistance || Mathf.Abs(d.x) < Mathf.Abs(d.y)) return;
+      _swipe.push(d.x > 0 ? SwipeDirection.Right : SwipeDirection.Left);
     }
   }
 }

@@ -22,7 +22,7 @@ namespace com.tinylabproductions.TLPLib.Configuration {
   public sealed class Config {
     public delegate A Parser<out A>(ConfigPath path, JsonElement node);
 
-    public readonly ConfigPath path;
+    readonly ConfigPath path;
     readonly JsonElement node;
 
     Config(ConfigPath path, JsonElement node) { this.path = path; this.node = node; }
@@ -40,10 +40,8 @@ namespace com.tinylabproductions.TLPLib.Configuration {
     public static readonly Parser<Config> configParser = (path, node) =>
       node.ValueKind == JsonValueKind.Object ? new Config(path, node) : throw new ConfigLookupException(path, $"expected an object, got {node.ValueKind}");
     public static readonly Parser<int> intParser = of("an int", n => n.ValueKind == JsonValueKind.Number, n => n.GetInt32());
-    public static readonly Parser<float> floatParser = of("a number", n => n.ValueKind == JsonValueKind.Number, n => n.GetSingle());
     public static readonly Parser<bool> boolParser =
       of("a bool", n => n.ValueKind == JsonValueKind.True || n.ValueKind == JsonValueKind.False, n => n.GetBoolean());
-    public static readonly Parser<string> stringParser = of("a string", n => n.ValueKind == JsonValueKind.String, n => n.GetString());
 
     public A get<A>(string key, Parser<A> parser) =>
       node.TryGetProperty(key, out var v) ? parser(path / key, v) : throw new ConfigLookupException(path / key, "missing key");
@@ -76,11 +74,9 @@ namespace com.tinylabproductions.TLPLib.ResourceReference {
 
   public sealed class AssetLoader<A> : IAssetLoader<A> where A : UnityEngine.Object {
     public string assetRuntimeResourcePath { get; }
-    public readonly PathStr assetEditorResourceDirectory;
 
     public AssetLoader(string assetName, string assetRuntimeResourceDirectory, PathStr assetEditorResourceDirectory) {
       assetRuntimeResourcePath = $"{assetRuntimeResourceDirectory}/{assetName}";
-      this.assetEditorResourceDirectory = assetEditorResourceDirectory;
     }
 
     public A loadSync() {

@@ -42,18 +42,13 @@ namespace com.tinylabproductions.TLPLib.Reactive {
 
     public ISubscription subscribe(GameObject gameObject, Act<A> act) => ObservableOps.subscribe(this, gameObject, act);
 
-    public virtual ISubscription subscribe(IDisposableTracker tracker, Act<A> onEvent) {
+    public ISubscription subscribe(IDisposableTracker tracker, Act<A> onEvent) {
       Subscription sub = null;
-      sub = new Subscription(() => {
-        observers.RemoveAll(t => t._2 == sub);
-        onUnsubscribed();
-      });
+      sub = new Subscription(() => observers.RemoveAll(t => t._2 == sub));
       observers.Add(F.t(onEvent, sub));
       tracker.track(sub);
       return sub;
     }
-
-    protected virtual void onUnsubscribed() { }
 
     protected void submit(A value) {
       foreach (var t in observers.ToArray())

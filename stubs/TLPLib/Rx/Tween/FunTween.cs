@@ -187,9 +187,8 @@ namespace com.tinylabproductions.TLPLib.Tween.fun_tween {
     static readonly List<TweenManager> running = new List<TweenManager>();
     static GameObject driver;
 
-    public readonly TweenTimelineElement timeline;
-    public readonly TweenTime time;
-    public readonly Loop looping;
+    readonly TweenTimelineElement timeline;
+    readonly Loop looping;
     readonly Subject<Unit> _onEnd = new Subject<Unit>();
     public Reactive.IObservable<Unit> onEnd => _onEnd;
 
@@ -197,8 +196,8 @@ namespace com.tinylabproductions.TLPLib.Tween.fun_tween {
     bool forwards;
     uint loopsDone;
 
-    public TweenManager(TweenTimelineElement timeline, TweenTime time, Loop looping) {
-      this.timeline = timeline; this.time = time; this.looping = looping;
+    public TweenManager(TweenTimelineElement timeline, Loop looping) {
+      this.timeline = timeline; this.looping = looping;
     }
 
     public TweenManager play(bool forwards = true) {
@@ -238,11 +237,11 @@ namespace com.tinylabproductions.TLPLib.Tween.fun_tween {
 
   public static class TweenManagerExts {
     public static TweenManager managed(this TweenTimelineElement timeline, TweenTime time = TweenTime.OnUpdate) =>
-      new TweenManager(timeline, time, TweenManager.Loop.single);
+      new TweenManager(timeline, TweenManager.Loop.single);
 
     public static TweenManager managed(
       this TweenTimelineElement timeline, TweenManager.Loop looping, TweenTime time = TweenTime.OnUpdate
-    ) => new TweenManager(timeline, time, looping);
+    ) => new TweenManager(timeline, looping);
   }
 }
 

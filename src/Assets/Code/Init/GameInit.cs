@@ -1,0 +1,327 @@
+// The game's bootstrap: one per scene, it creates the models and the Init classes of the parts the scene holds
+// (a part left empty is not in this scene) and connects what they hand out.
+using System;
+using System.Collections;
+using System.Collections.Immutable;
+using System.Linq;
+using Assets.Code.Configuration;
+using Assets.Code.Currency;
+using Assets.Code.Models;
+using Assets.Code.Ads.GreedyGame;
+using Assets.Code.Screens;
+using Assets.Code.Screens.Bindings;
+using Assets.Code.Screens.Coins;
+using Assets.Code.Screens.enums;
+using Assets.Code.Screens.Events;
+using Assets.Code.Screens.Forwarded;
+using Assets.Code.UI;
+using Assets.Code.Utils;
+using Assets.modules.code_events.Events;
+using Assets.modules.puzzle;
+using Assets.modules.screen_controller;
+using Code.Blocks;
+using Code.Blocks.MinecraftUpgradables;
+using com.tinylabproductions.TLPGame.AdNetworks;
+using com.tinylabproductions.TLPGame.Configuration;
+using com.tinylabproductions.TLPGame.Init;
+using com.tinylabproductions.TLPGame.Purchases;
+using com.tinylabproductions.TLPGame.tlpiab;
+using com.tinylabproductions.TLPLib.Concurrent;
+using com.tinylabproductions.TLPLib.Configuration;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.dispose;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Pools;
+using JetBrains.Annotations;
+using UnityEngine;
+using Coroutine = UnityEngine.Coroutine;
+using static Code.Blocks.MinecraftUpgradables.MinecraftUpgradeModels;
+
+namespace Assets.Code.Init {
+  using com.tinylabproductions.TLPLib.Reactive;
+
+  public class GameInit : MonoBehaviour {
+    [Serializable] public class XPromoGame {
+      public string url;
+      public Texture2D icon;
+    }
+
+    [Header("Models")]
+    [SerializeField] int startingCoins;
+    [SerializeField, NotNull] TextAsset config;
+    [SerializeField, NotNull] VirtualCurrencyIAP[] coinsIAPs = new VirtualCurrencyIAP[0];
+    [SerializeField, NotNull] PermanentIAP fuelRefillIAP;
+    [SerializeField, NotNull] UpgradableBackpack backpack;
+    [SerializeField, NotNull] UpgradableCarSpeed carSpeed;
+    [SerializeField, NotNull] UpgradableCarJumpHeight carJumpHeight;
+    [SerializeField, NotNull] UpgradablePickaxe pickaxe;
+    [SerializeField, NotNull] UpgradableAxe axe;
+    [SerializeField, NotNull] UpgradableShovel shovel;
+    [SerializeField, NotNull] UpgradableWaterBucket waterBucket;
+    [SerializeField, NotNull] UpgradableLavaBucket lavaBucket;
+    [SerializeField, NotNull] UpgradableTnt tnt;
+    [SerializeField, NotNull] UpgradableNuke nuke;
+    [SerializeField, NotNull] UpgradableWaterBomb waterBomb;
+    [SerializeField, NotNull] UpgradableLavaBomb lavaBomb;
+    [SerializeField, NotNull] UpgradableGoldenDuck goldenDuck;
+    [SerializeField, NotNull] UpgradableCreatureSpawner creatureSpawner;
+    [SerializeField, NotNull] UpgradableRocket rocket;
+    [SerializeField, NotNull] UpgradableDrill drill;
+    [SerializeField, NotNull] UpgradableSponge sponge;
+    [SerializeField, NotNull] UpgradableTurret turret;
+    [SerializeField, NotNull] UpgradableLaser laser;
+    [SerializeField, NotNull] BlockType tntBlock, nukeBlock, waterBombBlock, lavaBombBlock, goldenDuckBlock,
+      creatureSpawnerBlock, rocketBlock, drillBlock, spongeBlock, turretBlock, laserBlock;
+
+    [Header("Minecraft level")]
+    [SerializeField] Camera gameCamera;
+    [SerializeField] BlockGridManager grid;
+    [SerializeField] BlockInventory inventory;
+    [SerializeField] BlockActionIndicator actionIndicator;
+    [SerializeField] PlayScreen playScreen;
+    [SerializeField] MinecraftPausePanelBinding pausePanel;
+    [SerializeField] UnityOptionBlockPlacingTutorial placingTutorial;
+
+    [Header("Coins")]
+    [SerializeField] BuyCoinsDialogBinding buyCoinsDialogPrefab;
+    [SerializeField] BuyCoinsScreen buyCoinsScreen;
+    [SerializeField] Audio coinCollectSound;
+    [SerializeField] GameObject coinPrefab;
+    [SerializeField] Sprite gameCoinSprite;
+    [SerializeField] GameCoinsView coinsView;
+    [SerializeField] bool showCoinsPlusIcon;
+    [SerializeField] BuyBoxButton buyBoxButton;
+    [SerializeField] int lotteryBoxPrice, freeBoxes;
+
+    [Header("Menus")]
+    [SerializeField] StartScreen startScreen;
+    [SerializeField] Sprite playIcon;
+    [SerializeField] XPromoGame[] xPromoGames = new XPromoGame[0];
+    [SerializeField] NoAdsScreen noAdsScreen;
+    [SerializeField] WorldBinding world;
+    [SerializeField] LevelSelectScreenAdvanced levelSelect;
+    [SerializeField] Camera canvasCamera;
+    [SerializeField] LevelFinishedScreenAdvanced levelFinished;
+
+    [Header("Puzzle")]
+    [SerializeField] PuzzleBox puzzle;
+    [SerializeField] DraggablePuzzlePart puzzlePartPrefab;
+    [SerializeField] RectTransform puzzleZone;
+
+    [Header("Car")]
+    [SerializeField] BaseCar car;
+
+    readonly DisposableTracker tracker = new DisposableTracker();
+    readonly Subject<ScreenEvent> _events = new Subject<ScreenEvent>();
+    readonly Subject<PurchasesInitPartFKRs.BuyingCoins> coinButtonPressed = new Subject<PurchasesInitPartFKRs.BuyingCoins>();
+    readonly IRxRef<bool> somethingPurchased = RxRef.a(false);
+    readonly IRxRef<ScreenPosition> mouse = RxRef.a(new ScreenPosition(Vector2.zero));
+    readonly IRxRef<int> _puzzlePartsSlotted = RxRef.a(0);
+    public readonly TLPIAB iab = new TLPIAB();
+    public readonly TLPAds ads = new TLPAds();
+
+    public IObservable<ScreenEvent> events => _events;
+    public IRxVal<int> puzzlePartsSlotted => _puzzlePartsSlotted;
+    public GameCoinsModel coins { get; private set; }
+    public MinecraftUpgradeModels upgradeModels { get; private set; }
+    public AdvancedGameModel fuel { get; private set; }
+    public BlockInventory.Init blockInventory { get; private set; }
+    public BlockActionIndicator.Init blockActionIndicator { get; private set; }
+    public MinecraftPausePanelBinding.Init minecraftPausePanel { get; private set; }
+
+    Option<Coroutine> mining = Option<Coroutine>.None;
+
+    void Awake() {
+      coins = new GameCoinsModel(startingCoins);
+      upgradeModels = new MinecraftUpgradeModels(
+        backpack, carSpeed, carJumpHeight, pickaxe, axe, shovel, waterBucket, lavaBucket,
+        Pair.a(tnt, tntBlock), Pair.a(nuke, nukeBlock), Pair.a(waterBomb, waterBombBlock),
+        Pair.a(lavaBomb, lavaBombBlock), Pair.a(goldenDuck, goldenDuckBlock),
+        Pair.a(creatureSpawner, creatureSpawnerBlock), Pair.a(rocket, rocketBlock), Pair.a(drill, drillBlock),
+        Pair.a(sponge, spongeBlock), Pair.a(turret, turretBlock), Pair.a(laser, laserBlock)
+      );
+      fuel = new AdvancedGameModel(
+        Config.parse(config.text, AdvancedMotoGameConfig.parser).advancedSettings, somethingPurchased
+      );
+      coinButtonPressed.subscribe(tracker, buying => purchase(buying.iap, () => {
+        coins.savedCoins += buying.iap.totalAmount;
+        coins.saveOnDisk();
+        buying.onPurchaseSuccess(buying.iap);
+      }));
+      _events.subscribe(tracker, onScreenEvent);
+
+      BuyCoinsDialogBinding.Init createBuyCoinsDialog(
+        IScreen<ScreensEnum> screen, Transform parent, Action<VirtualCurrencyIAP> onPurchaseSuccess
+      ) => new BuyCoinsDialogBinding.Init(
+        Instantiate(buyCoinsDialogPrefab, parent), screen, Future.successful<ITLPSupportedIAB>(iab),
+        coinsIAPs.ToImmutableList(), coinButtonPressed, onPurchaseSuccess, somethingPurchased,
+        Future.successful(ads), coins
+      );
+
+      if (buyCoinsScreen) new BuyCoinsScreen.Init(
+        buyCoinsScreen, createBuyCoinsDialog, coinCollectSound, _events, coins, buyCoinsScreen.transform.position,
+        new GameObjectPool<GameObject>(() => Instantiate(coinPrefab), go => go), gameCoinSprite
+      );
+      if (coinsView) new GameCoinsView.Init(coinsView, coins.viewCoinsRx, RxVal.cached(showCoinsPlusIcon), gameCoinSprite);
+      if (buyBoxButton) new BuyBoxButton.Init(buyBoxButton, coins.savedCoinsRx, lotteryBoxPrice, RxVal.cached(freeBoxes));
+      if (startScreen) new StartScreen.Init(
+        startScreen,
+        new DelayedInitSubsystem<TLPXPromoStatefulConfig>(() => new TLPXPromoStatefulConfig(
+          new XPromoShared(Color.white),
+          xPromoGames.Select(g => new XPromoApp(g.url, false, g.icon, new GridButtonSettings(Option<string>.None)))
+            .ToImmutableList()
+        )),
+        Option<LogoUIBinding>.None, playIcon, _events, Option<GreedyGamePromotion.Init>.None,
+        Option<StartScreen.Init.CreateMiniGameButton>.None, new UnlockedFeatures(showExternalLinks: true)
+      );
+      if (noAdsScreen) new NoAdsScreen.Init(noAdsScreen);
+      if (levelSelect) new LevelSelectScreenAdvanced.Init(levelSelect, _events, new WorldModel(world), canvasCamera, mouse);
+      if (levelFinished) new LevelFinishedScreenAdvanced.Init(levelFinished, _events, Future.successful(ads));
+      if (puzzle) createPuzzle();
+
+      if (!grid) return;
+      var play = new PlayScreen.Init(playScreen);
+      blockInventory = new BlockInventory.Init(
+        inventory, RxVal.cached(true),
+        type => upgradeModels.backpack.currentLevel.map(
+          level => (uint) (type.maxSizeInInventory * level.data.inventorySizeMultiplier)
+        )
+      );
+      blockActionIndicator = new BlockActionIndicator.Init(actionIndicator, upgradeModels);
+      minecraftPausePanel = new MinecraftPausePanelBinding.Init(
+        pausePanel, upgradeModels, play, createBuyCoinsDialog, coins, somethingPurchased.map(p => !p), _events,
+        F.some<ITLPIAB>(iab)
+      );
+      minecraftPausePanel.purchasedConsumable.subscribe(
+        tracker, model => blockInventory.addBlocks(upgradeModels.purchasables[model], 1)
+      );
+    }
+
+    void Start() {
+      if (car) car.init(true, Option<WorldBinding.PlayerHp>.None, Option<CarInitData>.None);
+    }
+
+    void Update() {
+      mouse.value = new ScreenPosition(Input.mousePosition);
+      if (car) car.driveMode =
+        Input.GetKey(KeyCode.RightArrow) ? BaseCar.DriveMode.AccelerateForward
+        : Input.GetKey(KeyCode.LeftArrow) ? BaseCar.DriveMode.AccelerateBackward
+        : BaseCar.DriveMode.Nothing;
+      if (!grid) return;
+      if (Input.GetMouseButtonDown(0)) touch(gameCamera.ScreenToWorldPoint(Input.mousePosition));
+      if (Input.GetMouseButtonUp(0) && mining.isSome) stopMining(BlockActionIndicator.CompletionState.Cancelled);
+    }
+
+    void OnDestroy() => tracker.Dispose();
+
+    // A touch on the grid mines the block there, or places the selected block type on an empty cell.
+    public void touch(Vector3 worldPos) {
+      if (mining.isSome) stopMining(BlockActionIndicator.CompletionState.Interrupted);
+      var pos = grid.worldToGridPos(worldPos);
+      foreach (var block in grid.getBlock(pos)) {
+        foreach (var mineable in block.blockType.mineable.value) {
+          if (block.blockType.destroyable) {
+            mining = StartCoroutine(mine(block, mineable)).some();
+            return;
+          }
+        }
+        blockActionIndicator.invokeCompletion(BlockActionIndicator.CompletionState.Invalid);
+        return;
+      }
+      place(pos);
+    }
+
+    void place(Point2D pos) {
+      foreach (var type in blockInventory.currentlySelectedBlockType.value) {
+        if (blockInventory.amountOfBlocks(type) >= type.costToPlace) {
+          blockInventory.consumeBlocks(type, type.costToPlace);
+          var block = Instantiate(type.baseBlock, grid.gridToWorldPos(pos), Quaternion.identity);
+          block.invokeOnPlaced(grid, upgradeModels);
+          foreach (var tutorial in placingTutorial.value) tutorial.invokeEventsOnBlock(pos, grid);
+          return;
+        }
+      }
+      blockActionIndicator.invokeCompletion(BlockActionIndicator.CompletionState.Invalid);
+    }
+
+    IEnumerator mine(Block block, BlockType.Mineable mineable) {
+      var tool = mineable.mineableWith;
+      var seconds = mineable.blockHp / toolModel(tool).currentLevel.value.data.miningSpeedMultiplier;
+      blockActionIndicator.invokeStart(tool);
+      blockActionIndicator.startBreakingIndicator();
+      blockActionIndicator.startMiningVFX(block, tool);
+      for (var passed = 0f; passed < seconds; passed += Time.deltaTime) {
+        blockActionIndicator.updatePercentage(new Percentage(passed / seconds));
+        yield return null;
+      }
+      blockActionIndicator.updatePercentage(new Percentage(1));
+      mining = Option<Coroutine>.None;
+      blockActionIndicator.invokeCompletion(BlockActionIndicator.CompletionState.Completed);
+      block.onBlockMinedEvent.invoke();
+      Destroy(block.gameObject);
+      foreach (var obtainable in mineable.obtainableBlock.value) {
+        var type = obtainable.blockType;
+        var room = (uint) Mathf.Max(
+          0, (int) (type.maxSizeInInventory * upgradeModels.backpack.currentLevel.value.data.inventorySizeMultiplier)
+             - (int) blockInventory.amountOfBlocks(type)
+        );
+        if (room > 0) blockInventory.addBlocks(type, Math.Min(room, mineable.singleMineValue));
+        if (room < mineable.singleMineValue)
+          foreach (var effect in obtainable.inventoryIsFullEffect.value)
+            Instantiate(effect, block.transform.position, Quaternion.identity);
+      }
+    }
+
+    void stopMining(BlockActionIndicator.CompletionState state) {
+      foreach (var coroutine in mining) StopCoroutine(coroutine);
+      mining = Option<Coroutine>.None;
+      blockActionIndicator.invokeCompletion(state);
+    }
+
+    UpgradeModel<MiningSpeedData, MiningSpeedDataWithPrice> toolModel(MiningTools.MiningTool tool) {
+      switch (tool) {
+        case MiningTools.MiningTool.Pickaxe: return upgradeModels.pickaxe;
+        case MiningTools.MiningTool.Axe: return upgradeModels.axe;
+        case MiningTools.MiningTool.Shovel: return upgradeModels.shovel;
+        case MiningTools.MiningTool.WaterBucket: return upgradeModels.waterBucket;
+        default: return upgradeModels.lavaBucket;
+      }
+    }
+
+    void onScreenEvent(ScreenEvent e) {
+      if (!(e is ScreenEventRefillClicked refill)) return;
+      switch (refill.mode) {
+        case ScreenEventRefillClicked.Mode.Free:
+          if (fuel.freeRefills) fuel.fullRefill();
+          break;
+        case ScreenEventRefillClicked.Mode.Buy:
+          purchase(fuelRefillIAP, fuel.fullRefill);
+          break;
+        case ScreenEventRefillClicked.Mode.WatchAd:
+          foreach (var result in ads.showRewarded(refill.screenName))
+            result.videoWatched.onComplete(watched => { if (watched) fuel.gotFuel(); });
+          break;
+      }
+    }
+
+    void purchase(IAPDefinition iap, Action onPaid) =>
+      iab.purchase(iap).onComplete(result => {
+        if (result != PurchaseResult.Paid) return;
+        somethingPurchased.value = true;
+        onPaid();
+      });
+
+    void createPuzzle() {
+      var size = puzzle.puzzleWorldHeight / puzzle.puzzleRowCount;
+      for (var y = 0; y < puzzle.puzzleRowCount; y++)
+      for (var x = 0; x < puzzle.puzzleColumnCount; x++) {
+        var part = new DraggablePuzzlePart.Init(
+          Instantiate(puzzlePartPrefab, puzzleZone), new Point2D(x, y), new Mesh(),
+          new Vector2((x + 0.5f) * size, (y + 0.5f) * size), puzzleZone, size,
+          () => _puzzlePartsSlotted.value++, () => { }, () => { }
+        );
+        tracker.track(part);
+      }
+    }
+  }
+}
