@@ -51,7 +51,7 @@ namespace Game.Tests {
     static bool playing(Component c) => c.GetComponent<AudioSource>().isPlaying;
 
     // A new array for a serialized field whose element type is private, and its items set field by field.
-    static Array arr(object owner, string field, params object[][] items) {
+    static void arr(object owner, string field, params object[][] items) {
       var t = owner.get<Array>(field).GetType().GetElementType();
       var a = Array.CreateInstance(t, items.Length);
       for (var i = 0; i < items.Length; i++) {
@@ -60,7 +60,6 @@ namespace Game.Tests {
         a.SetValue(e, i);
       }
       owner.set(field, a);
-      return a;
     }
 
     static void fixedSteps(int n, Action each = null) {
@@ -239,7 +238,7 @@ namespace Game.Tests {
       var sk = Scene.add<SkeletonAnimation>("skeleton");
       AudioClip fastClip = AudioClip.Create("fast", 1, 1, 1, false), airClip = AudioClip.Create("air", 1, 1, 1, false);
       var m = Scene.add<MultipleCarAnimations>().set("skeletonAnimation", sk).set("inAirAnimationName", "air")
-        .set("animationMaxSpeed", 2.5f).set("animationMinSpeed", -0.2f).set("_enableCustomSoundsForAnimations", true)
+        .set("animationMaxSpeed", 1.5f).set("animationMinSpeed", -0.2f).set("_enableCustomSoundsForAnimations", true)
         .set("inAirAnimationAudioClip", airClip).set("animations", new[] {
           new MultipleCarAnimationsBase.AnimationBasedOnSpeed { animationName = "idle", speedRatio = 0.01f },
           new MultipleCarAnimationsBase.AnimationBasedOnSpeed { animationName = "slow", speedRatio = 0.01f },
@@ -254,9 +253,9 @@ namespace Game.Tests {
       update(-50, 0);
       Assert.Equal("slow", sk.AnimationName);
       Assert.Equal(0.5f, sk.timeScale, 4);
-      update(-150, 9);
+      update(-100, 9);
       Assert.Equal("fast", sk.AnimationName);
-      Assert.Equal(2.5f, sk.timeScale);
+      Assert.Equal(1.5f, sk.timeScale);
       Assert.Same(fastClip, source.clip);
       update(50, 0);
       Assert.Equal("idle", sk.AnimationName);
@@ -335,6 +334,7 @@ namespace Game.Tests {
       Color R = new Color(1, 0, 0, 1), B = new Color(0, 0, 1, 1), G = new Color(.5f, .5f, .5f, 1);
       MaterialColorData red = col(R, Color.white), blue = col(B, G);
       Slot slot(string name) => sr.skeleton.FindSlot(name);
+      slot("wheel").r = slot("wheel").g2 = 0.3f;
 
       so<SingleColorData>().set("_color", red).applyTo(part, f);
       var redMat = p.sharedMaterial;

@@ -1,8 +1,12 @@
 // J5 through the bootstrap of the example's scene: a finger on the grid mines a block or places the selected one.
 using System.Linq;
+using Assets.Code.Currency;
+using Assets.Code.Screens.Bindings;
 using Code.Blocks;
+using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Data;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests {
@@ -40,6 +44,25 @@ namespace Game.Tests {
 
       touch(4, 0, 1);
       Assert.Equal("empty", cell(4, 0));
+    }
+  
+    [Fact]
+    public void J21_a_coins_button_goes_to_billing_which_answers_unpaid() {
+      var game = DemoScene.build();
+      Host.step();
+      var shopTab = game.get<MinecraftPausePanelBinding>("pausePanel").get<MinecraftPausePanelBinding.Tab>("shopTab");
+      shopTab.header.get<UIClickForwarder>("_clickForwarder").OnPointerClick(new PointerEventData());
+      var button = shopTab.panel.GetComponentInChildren<BuyCoinsButton>();
+      button.button.OnPointerClick(new PointerEventData());
+      Host.steps(90);
+      Assert.Equal(100, game.coins.savedCoins);
+      Assert.Equal(100, game.coins.viewCoins);
+
+      game.iab.approveNextPurchase(game.get<com.tinylabproductions.TLPGame.Purchases.VirtualCurrencyIAP[]>("coinsIAPs")[0]);
+      button.button.OnPointerClick(new PointerEventData());
+      Host.steps(90);
+      Assert.Equal(200, game.coins.savedCoins);
+      Assert.Equal(200, game.coins.viewCoins);
     }
   }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine {
 
     public static void step(float dt = 1f / 60f) {
       Time.frameCount++;
-      Time.unscaledDeltaTime = dt;
       Time.unscaledT += dt;
       Time.dt = dt * Time.timeScale;
       Time.t += Time.dt;
@@ -106,12 +105,11 @@ namespace UnityEngine {
     public static float fixedTime => (float) fixedT;
     public static float fixedDeltaTime { get; set; } = 0.02f;
     public static float unscaledTime => (float) unscaledT;
-    public static float unscaledDeltaTime { get; internal set; }
     public static float timeScale { get; set; } = 1f;
     public static int frameCount { get; internal set; }
     internal static void reset() {
       t = fixedT = unscaledT = 0;
-      dt = unscaledDeltaTime = 0;
+      dt = 0;
       fixedDeltaTime = 0.02f;
       timeScale = 1f;
       frameCount = 0;

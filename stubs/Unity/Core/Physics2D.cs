@@ -23,10 +23,8 @@ namespace UnityEngine {
     public float angularVelocity { get; set; }
     public float mass { get; set; } = 1f;
     public float gravityScale { get; set; } = 1f;
-    public float drag { get; set; }
-    public float angularDrag { get; set; } = 0.05f;
+    const float angularDrag = 0.05f;
     public bool freezeRotation { get; set; }
-    public bool isKinematic { get; set; }
     public bool simulated { get; set; } = true;
     internal float inertia => mass;
 
@@ -50,12 +48,9 @@ namespace UnityEngine {
     internal override void attached() => Loop.physics.Add(this);
     internal override void fixedStep(float dt) {
       if (!simulated || !go.activeInHierarchy) return;
-      if (!isKinematic) {
-        velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
-        velocity *= 1f / (1f + drag * dt);
-        angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
-        angularVelocity *= 1f / (1f + angularDrag * dt);
-      }
+      velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
+      angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
+      angularVelocity *= 1f / (1f + angularDrag * dt);
       if (freezeRotation) angularVelocity = 0;
       force = Vector2.zero;
       torque = 0;

@@ -39,7 +39,6 @@ namespace UnityEngine {
       public float constant;
       public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; this.constant = constant; }
       public float Evaluate(float time) => constant;
-      public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
     }
 
     public struct EmissionModule {

@@ -1,12 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events: UnityEvent really calls its listeners, in the order added.
-using System.Collections.Generic;
-
+// Stand-in for Unity's UnityEngine.Events.UnityEvent: only held as a serialized field, never invoked by the code.
 namespace UnityEngine.Events {
-  public delegate void UnityAction();
-
-  public class UnityEvent {
-    readonly List<UnityAction> listeners = new List<UnityAction>();
-    public void AddListener(UnityAction call) => listeners.Add(call);
-    public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
-  }
+  public class UnityEvent { }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine {
   public struct Color : IEquatable<Color> {
     public float r, g, b, a;
     public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    public Color(float r, float g, float b) : this(r, g, b, 1) { }
 
     public static Color white => new Color(1, 1, 1, 1);
     public static Color black => new Color(0, 0, 0, 1);
@@ -26,6 +25,5 @@ namespace UnityEngine {
     static byte toByte(float f) => (byte) Math.Round(Mathf.Clamp01(f) * 255f);
     public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     public static implicit operator Color32(Color c) => new Color32(toByte(c.r), toByte(c.g), toByte(c.b), toByte(c.a));
-    public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
   }
 }

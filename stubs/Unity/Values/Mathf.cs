@@ -9,7 +9,6 @@ namespace UnityEngine {
     public const float Epsilon = float.Epsilon;
 
     public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int i) => Math.Abs(i);
     public static float Sign(float f) => f >= 0 ? 1 : -1;
     public static float Sin(float f) => (float) Math.Sin(f);
     public static float Cos(float f) => (float) Math.Cos(f);

@@ -11,7 +11,6 @@ namespace UnityEngine {
     public float xMax => x + width;
     public float yMax => y + height;
     public bool Contains(Vector2 p) => p.x >= x && p.x < xMax && p.y >= y && p.y < yMax;
-    public override string ToString() => FormattableString.Invariant($"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})");
   }
 
   [Serializable]
@@ -21,6 +20,5 @@ namespace UnityEngine {
 
     public Vector3 size => extents * 2;
     public Vector3 min => center - extents;
-    public override string ToString() => $"Center: {center}, Extents: {extents}";
   }
 }

@@ -158,13 +158,13 @@ namespace Assets.Code.Init {
         Future.successful(ads), coins
       );
 
-      if (buyCoinsScreen) new BuyCoinsScreen.Init(
+      if (buyCoinsScreen) tracker.track(new BuyCoinsScreen.Init(
         buyCoinsScreen, createBuyCoinsDialog, coinCollectSound, _events, coins, buyCoinsScreen.transform.position,
         new GameObjectPool<GameObject>(() => Instantiate(coinPrefab), go => go), gameCoinSprite
-      );
+      ));
       if (coinsView) new GameCoinsView.Init(coinsView, coins.viewCoinsRx, RxVal.cached(showCoinsPlusIcon), gameCoinSprite);
       if (buyBoxButton) new BuyBoxButton.Init(buyBoxButton, coins.savedCoinsRx, lotteryBoxPrice, RxVal.cached(freeBoxes));
-      if (startScreen) new StartScreen.Init(
+      if (startScreen) tracker.track(new StartScreen.Init(
         startScreen,
         new DelayedInitSubsystem<TLPXPromoStatefulConfig>(() => new TLPXPromoStatefulConfig(
           new XPromoShared(Color.white),
@@ -173,14 +173,15 @@ namespace Assets.Code.Init {
         )),
         Option<LogoUIBinding>.None, playIcon, _events, Option<GreedyGamePromotion.Init>.None,
         Option<StartScreen.Init.CreateMiniGameButton>.None, new UnlockedFeatures(showExternalLinks: true)
-      );
+      ));
       if (noAdsScreen) new NoAdsScreen.Init(noAdsScreen);
-      if (levelSelect) new LevelSelectScreenAdvanced.Init(levelSelect, _events, new WorldModel(world), canvasCamera, mouse);
+      if (levelSelect) tracker.track(new LevelSelectScreenAdvanced.Init(levelSelect, _events, new WorldModel(world), canvasCamera, mouse));
       if (levelFinished) new LevelFinishedScreenAdvanced.Init(levelFinished, _events, Future.successful(ads));
       if (puzzle) createPuzzle();
 
       if (!grid) return;
       var play = new PlayScreen.Init(playScreen);
+      tracker.track(play);
       blockInventory = new BlockInventory.Init(
         inventory, RxVal.cached(true),
         type => upgradeModels.backpack.currentLevel.map(
@@ -192,6 +193,9 @@ namespace Assets.Code.Init {
         pausePanel, upgradeModels, play, createBuyCoinsDialog, coins, somethingPurchased.map(p => !p), _events,
         F.some<ITLPIAB>(iab)
       );
+      tracker.track(blockInventory);
+      tracker.track(blockActionIndicator);
+      tracker.track(minecraftPausePanel);
       minecraftPausePanel.purchasedConsumable.subscribe(
         tracker, model => blockInventory.addBlocks(upgradeModels.purchasables[model], 1)
       );

@@ -35,13 +35,8 @@ namespace com.tinylabproductions.TLPLib.unity_serialization {
   [Serializable]
   public abstract class UnityEither<A, B> {
     protected sealed class Description {
-      public readonly string text;
-      public Description(string text) { this.text = text; }
+      public Description(string text) { }
     }
-
-    [SerializeField] bool _isA;
-    [SerializeField] A _a;
-    [SerializeField] B _b;
 
     protected abstract Description isADescription { get; }
   }

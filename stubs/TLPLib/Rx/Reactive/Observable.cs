@@ -11,10 +11,7 @@ using UnityEngine;
 namespace com.tinylabproductions.TLPLib.Reactive {
   public interface IObserver<in A> { void push(A value); }
 
-  public interface ISubscription : IDisposable {
-    bool isSubscribed { get; }
-    bool unsubscribe();
-  }
+  public interface ISubscription : IDisposable { bool unsubscribe(); }
 
   public interface IObservable<out A> {
     ISubscription subscribe(IDisposableTracker tracker, Act<A> onEvent);
@@ -24,7 +21,7 @@ namespace com.tinylabproductions.TLPLib.Reactive {
   public sealed class Subscription : ISubscription {
     Action onUnsubscribe;
     public Subscription(Action onUnsubscribe) { this.onUnsubscribe = onUnsubscribe; }
-    public bool isSubscribed => onUnsubscribe != null;
+    internal bool isSubscribed => onUnsubscribe != null;
     public bool unsubscribe() {
       if (onUnsubscribe == null) return false;
       var a = onUnsubscribe;

@@ -100,13 +100,8 @@ namespace com.tinylabproductions.TLPLib.Tween.fun_tween {
   }
 
   public sealed class TweenCallback : TweenTimelineElement {
-    public struct Event {
-      public readonly bool playingForwards;
-      public Event(bool playingForwards) { this.playingForwards = playingForwards; }
-    }
-
-    readonly Act<Event> callback;
-    public TweenCallback(Act<Event> callback) { this.callback = callback; }
+    readonly Act<Unit> callback;
+    public TweenCallback(Act<Unit> callback) { this.callback = callback; }
 
     public float duration => 0;
 
@@ -115,7 +110,7 @@ namespace com.tinylabproductions.TLPLib.Tween.fun_tween {
       var crossed = playingForwards
         ? previousTimePassed < 0 && timePassed >= 0
         : previousTimePassed > 0 && timePassed <= 0;
-      if (restart || crossed) callback(new Event(playingForwards));
+      if (restart || crossed) callback(F.unit);
     }
   }
 
