@@ -8,7 +8,6 @@ namespace com.tinylabproductions.TLPGame.Analytics {
 
   public sealed class TLPAnalytics {
     readonly List<IAnalyticsEvent> _reported = new List<IAnalyticsEvent>();
-    public IReadOnlyList<IAnalyticsEvent> reported => _reported;
 
     public void report(IAnalyticsEvent evt) => _reported.Add(evt);
   }

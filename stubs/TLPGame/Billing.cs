@@ -41,7 +41,6 @@ namespace com.tinylabproductions.TLPGame.Purchases {
   public sealed class PermanentIAP : IAPDefinition {
     [SerializeField] Listing _defaultLanguageListing;
 
-    PermanentIAP() { }
     public PermanentIAP(string uniqueId, int priceCents, string title) : base(uniqueId, priceCents) {
       _defaultLanguageListing = new Listing(title);
     }
@@ -59,7 +58,6 @@ namespace com.tinylabproductions.TLPGame.Purchases {
     [SerializeField] int _amount, _extraAmount;
     [SerializeField] bool _onPurchaseDisablesAds;
 
-    VirtualCurrencyIAP() { }
     public VirtualCurrencyIAP(
       string uniqueId, int priceCents, int amount, int extraAmount = 0, bool onPurchaseDisablesAds = false
     ) : base(uniqueId, priceCents) {
@@ -101,7 +99,6 @@ namespace com.tinylabproductions.TLPGame.tlpiab {
     StoreInfo store { get; }
     IAPState getState(IAPDefinition iap);
     void trackStoreView();
-    Future<PurchaseResult> purchase(IAPDefinition iap);
   }
 
   public sealed class TLPIAB : ITLPIAB, ITLPSupportedIAB {

@@ -8,8 +8,6 @@ namespace AdvancedInspector {
   public enum TextFieldType { Tag }
 
   public interface IInspectorRunning {
-    void OnHeaderGUI();
-    void OnFooterGUI();
   }
 
   [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]

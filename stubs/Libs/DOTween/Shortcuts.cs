@@ -21,7 +21,7 @@ namespace DG.Tweening {
   }
 
   public class DOTweenAnimation : MonoBehaviour {
-    public enum AnimationType { Move, LocalMove, LocalRotate, Scale, Fade }
+    public enum AnimationType { Move, LocalMove, LocalRotate, Scale }
 
     public AnimationType animationType;
     public float duration = 1, delay;

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 namespace UnityEngine {
-  public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+  public enum SendMessageOptions { RequireReceiver }
 
   public sealed class GameObject : Object {
     internal readonly List<Component> components = new List<Component>();
@@ -14,7 +14,6 @@ namespace UnityEngine {
     public string tag { get; set; } = "Untagged";
     public int layer { get; set; }
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name) : this(name, typeof(Transform), true) { }
     public GameObject(string name, params Type[] components)
       : this(name, components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform), true) {
@@ -82,7 +81,6 @@ namespace UnityEngine {
     IEnumerable<Component> alive => components.Where(c => c);
     public T GetComponent<T>() => alive.OfType<T>().FirstOrDefault();
     public Component GetComponent(Type type) => alive.FirstOrDefault(type.IsInstanceOfType);
-    public T[] GetComponents<T>() => alive.OfType<T>().ToArray();
 
     IEnumerable<GameObject> descendants(bool includeInactive) {
       if (!includeInactive && !activeInHierarchy) yield break;
@@ -105,9 +103,7 @@ namespace UnityEngine {
     public T GetComponentInParent<T>(bool includeInactive = false) =>
       ancestors(includeInactive).SelectMany(g => g.alive.OfType<T>()).FirstOrDefault();
 
-    public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
     public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-    public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
     public void SendMessage(string methodName, object value, SendMessageOptions options) {
       if (!activeInHierarchy) return;
       var received = false;
@@ -145,16 +141,11 @@ namespace UnityEngine {
     }
 
     public T GetComponent<T>() => go.GetComponent<T>();
-    public Component GetComponent(Type type) => go.GetComponent(type);
-    public T[] GetComponents<T>() => go.GetComponents<T>();
     public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => go.GetComponentsInChildren(includeInactive, results);
     public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
-    public void SendMessage(string methodName) => go.SendMessage(methodName);
     public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-    public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
-    public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
   }
 
   public class Behaviour : Component {
@@ -197,9 +188,6 @@ namespace UnityEngine {
       return Coroutine.start(this, routine);
     }
     public void StopCoroutine(Coroutine routine) => routine?.stop();
-    public void StopCoroutine(IEnumerator routine) {
-      foreach (var c in Loop.routines.ToArray()) if (c.owner == this && c.root == routine) c.stop();
-    }
     public void StopAllCoroutines() {
       foreach (var c in Loop.routines.ToArray()) if (c.owner == this) c.stop();
     }

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 namespace UnityEngine {
-  [Flags] public enum HideFlags { None = 0, HideAndDontSave = 61 }
+  [Flags] public enum HideFlags { HideAndDontSave = 61 }
 
   public class Object {
     static int nextId;
@@ -33,7 +33,6 @@ namespace UnityEngine {
       if (!obj) return;
       Loop.scheduleDestroy(obj, Time.time + Math.Max(0f, t));
     }
-    public static void DestroyImmediate(Object obj) { if (obj) obj.destroyNow(); }
     public static void DontDestroyOnLoad(Object target) { }
 
     public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
@@ -80,7 +79,6 @@ namespace UnityEngine {
         m = c.GetMethods(Flags).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args && !x.IsGenericMethod);
       return cache[(t, name, args)] = m;
     }
-    public static bool has(object o, string name) => find(o.GetType(), name, 0) != null;
 
     public static object call(object target, string name) {
       var m = find(target.GetType(), name, 0);

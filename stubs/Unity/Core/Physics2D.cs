@@ -1,5 +1,4 @@
 // Stand-in for Unity's 2D physics: Rigidbody2D integrated in the fixed step, joint motors, colliders that hold values; no collision solver.
-using System;
 namespace UnityEngine {
   public enum ForceMode2D { Force, Impulse }
 
@@ -21,11 +20,11 @@ namespace UnityEngine {
     float torque;
     public Vector2 velocity { get; set; }
     public float angularVelocity { get; set; }
-    public float mass { get; set; } = 1f;
-    public float gravityScale { get; set; } = 1f;
+    public float mass { get; } = 1f;
+    public float gravityScale { get; } = 1f;
     const float angularDrag = 0.05f;
     public bool freezeRotation { get; set; }
-    public bool simulated { get; set; } = true;
+    public bool simulated { get; } = true;
     internal float inertia => mass;
 
     public Vector2 position {
@@ -102,7 +101,7 @@ namespace UnityEngine {
   public sealed class SliderJoint2D : AnchoredJoint2D {
     public JointMotor2D motor { get; set; }
     public bool useMotor { get; set; }
-    public float jointTranslation { get; set; }
+    public float jointTranslation { get; }
   }
 
   public class Collider2D : Behaviour { }

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 namespace UnityEngine {
-  public enum KeyCode { None = 0, R = 114, RightArrow = 275, LeftArrow = 276, Mouse0 = 323 }
+  public enum KeyCode { R = 114, RightArrow = 275, LeftArrow = 276, Mouse0 = 323 }
 
   public static class Input {
     static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), last = new HashSet<KeyCode>(),
@@ -27,13 +27,10 @@ namespace UnityEngine {
     static readonly Dictionary<string, object> values = new Dictionary<string, object>();
     static T get<T>(string key, T defaultValue) => values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
     public static int GetInt(string key, int defaultValue = 0) => get(key, defaultValue);
-    public static float GetFloat(string key, float defaultValue = 0f) => get(key, defaultValue);
     public static string GetString(string key, string defaultValue = "") => get(key, defaultValue);
     public static void SetInt(string key, int value) => values[key] = value;
-    public static void SetFloat(string key, float value) => values[key] = value;
     public static void SetString(string key, string value) => values[key] = value;
     public static bool HasKey(string key) => values.ContainsKey(key);
-    public static void DeleteKey(string key) => values.Remove(key);
     public static void DeleteAll() => values.Clear();
     public static void Save() { }
   }

@@ -21,11 +21,10 @@ namespace UnityEngine {
       get => parentRaw == null ? lr : parentRaw.rotation * lr;
       set => lr = parentRaw == null ? value : Quaternion.Inverse(parentRaw.rotation) * value;
     }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+    public Vector3 eulerAngles => rotation.eulerAngles;
     public Vector3 lossyScale => parentRaw == null ? ls : Vector3.Scale(parentRaw.lossyScale, ls);
     public Vector3 right => rotation * Vector3.right;
     public Vector3 up => rotation * Vector3.up;
-    public Vector3 forward => rotation * Vector3.forward;
 
     public Vector3 TransformPoint(Vector3 p) {
       var q = lp + lr * Vector3.Scale(ls, p);
@@ -39,7 +38,7 @@ namespace UnityEngine {
 
     public void Rotate(float xAngle, float yAngle, float zAngle) => lr = lr * Quaternion.Euler(xAngle, yAngle, zAngle);
 
-    public Transform parent { get => parentRaw; set => SetParent(value); }
+    public Transform parent => parentRaw;
     public void SetParent(Transform p) => SetParent(p, true);
     public void SetParent(Transform p, bool worldPositionStays) {
       if (p == parentRaw) return;
@@ -74,6 +73,6 @@ namespace UnityEngine {
   }
 
   public sealed class RectTransform : Transform {
-    public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+    public Vector2 sizeDelta { get; } = new Vector2(100, 100);
   }
 }

@@ -2,7 +2,7 @@
 using System;
 
 namespace UnityEngine {
-  public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
+  public enum ParticleSystemCurveMode { Constant }
 
   public sealed class ParticleSystem : Component {
     internal sealed class State {
@@ -46,13 +46,13 @@ namespace UnityEngine {
       internal EmissionModule(State s) { this.s = s; }
       public bool enabled { get => s.emissionEnabled; set => s.emissionEnabled = value; }
       public MinMaxCurve rateOverTime { get => s.rateOverTime; set => s.rateOverTime = value; }
-      public MinMaxCurve rateOverDistance { get => s.rateOverDistance; set => s.rateOverDistance = value; }
+      public MinMaxCurve rateOverDistance => s.rateOverDistance;
     }
 
     public struct MainModule {
       readonly State s;
       internal MainModule(State s) { this.s = s; }
-      public int maxParticles { get => s.maxParticles; set => s.maxParticles = value; }
+      public int maxParticles => s.maxParticles;
     }
   }
 }

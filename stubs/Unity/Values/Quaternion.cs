@@ -44,8 +44,6 @@ namespace UnityEngine {
       var t = Vector3.Cross(u, v) * 2;
       return v + t * q.w + Vector3.Cross(u, t);
     }
-    public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
     public bool Equals(Quaternion o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
     public override bool Equals(object o) => o is Quaternion q && Equals(q);

@@ -1,5 +1,4 @@
 // Replacement for TLPLib's NonEmpty<A> (a collection known to have elements), written from its callers.
-using System.Collections.Generic;
 using System.Collections.Immutable;
 using com.tinylabproductions.TLPLib.Functional;
 

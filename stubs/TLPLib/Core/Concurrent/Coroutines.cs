@@ -3,12 +3,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.Functional;
 using UnityEngine;
 
 namespace com.tinylabproductions.TLPLib.Concurrent {
   public interface Coroutine : IDisposable {
-    bool finished { get; }
     event Action onFinish;
     void stop();
   }

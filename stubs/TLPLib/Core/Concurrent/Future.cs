@@ -44,8 +44,6 @@ namespace com.tinylabproductions.TLPLib.Concurrent {
     }
 
     public Future<B> map<B>(Func<A, B> f) => Future<B>.async(p => onComplete(a => p.complete(f(a))));
-    public Future<B> flatMap<B>(Func<A, Future<B>> f) =>
-      Future<B>.async(p => onComplete(a => f(a).onComplete(p.complete)));
 
     public IEnumerator coroutineWait() {
       while (!isCompleted) yield return null;

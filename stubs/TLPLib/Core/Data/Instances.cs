@@ -6,7 +6,6 @@ namespace com.tinylabproductions.TLPLib.Data {
   public abstract class TagPrefab<A> : ScriptableObject where A : Object {
     [SerializeField] A _prefab;
     public A prefab => _prefab;
-    public A instantiate(Transform parent = null) => parent ? Object.Instantiate(_prefab, parent) : Object.Instantiate(_prefab);
   }
 
   public sealed class ActiveInstanceTracker<A> {

@@ -30,7 +30,6 @@ namespace com.tinylabproductions.TLPLib.Functional {
   }
 
   public static class LazyValExts {
-    public static Tpl<A, B, C> t<A, B, C>(A a, B b, C c) => new Tpl<A, B, C>(a, b, c);
     public static LazyVal<B> lazyMap<A, B>(this LazyVal<A> lazy, Func<A, B> f) => F.lazy(() => f(lazy.strict));
   }
 

@@ -28,8 +28,6 @@ namespace com.tinylabproductions.TLPLib.Functional {
 
     public static implicit operator Option<A>(None _) => None;
     public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
-    public static bool operator ==(Option<A> a, Option<A> b) => a.Equals(b);
-    public static bool operator !=(Option<A> a, Option<A> b) => !a.Equals(b);
     public bool Equals(Option<A> o) =>
       isSome == o.isSome && (!isSome || EqualityComparer<A>.Default.Equals(value, o.value));
     public override bool Equals(object obj) => obj is Option<A> o && Equals(o);

@@ -2,10 +2,9 @@
 using System;
 
 namespace com.tinylabproductions.TLPLib.Logger {
-  public enum LogLevel : byte { VERBOSE, DEBUG, INFO, WARN, ERROR }
+  public enum LogLevel : byte { VERBOSE, INFO, WARN, ERROR }
 
   public interface ILog {
-    LogLevel level { get; set; }
     bool willLog(LogLevel l);
     void verbose(object o, UnityEngine.Object context = null);
     void info(object o, UnityEngine.Object context = null);
@@ -21,7 +20,7 @@ namespace com.tinylabproductions.TLPLib.Logger {
   }
 
   public sealed class UnityLog : ILog {
-    public LogLevel level { get; set; } = LogLevel.INFO;
+    public LogLevel level { get; } = LogLevel.INFO;
     public bool willLog(LogLevel l) => l >= level;
 
     public void verbose(object o, UnityEngine.Object context = null) => log(LogLevel.VERBOSE, o, context);

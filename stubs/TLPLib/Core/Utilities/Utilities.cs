@@ -1,5 +1,4 @@
 // Replacement for TLPLib's utilities (MathUtils, OnObjectValidate), written from their callers.
-using System.Collections.Generic;
 using com.tinylabproductions.TLPLib.Data;
 
 namespace com.tinylabproductions.TLPLib.Utilities {
@@ -8,6 +7,5 @@ namespace com.tinylabproductions.TLPLib.Utilities {
   }
 
   public interface OnObjectValidate {
-    IEnumerable<ErrorMsg> onObjectValidate(UnityEngine.Object containingComponent);
   }
 }

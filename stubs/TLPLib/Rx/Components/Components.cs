@@ -99,8 +99,6 @@ namespace com.tinylabproductions.TLPLib.Extensions {
       if (!f) f = go.AddComponent<UIClickForwarder>();
       return f.onClick;
     }
-
-    public static IObservable<Unit> uiClick(this Component c) => c.gameObject.uiClick();
   }
 }
 

@@ -266,7 +266,7 @@ namespace com.tinylabproductions.TLPLib.Tween.fun_tween.serialization.manager {
   using eases;
 
   public class FunTweenManager : MonoBehaviour {
-    public enum Property : byte { LocalPosition, LocalScale, LocalEulerAngles }
+    public enum Property : byte { LocalPosition, LocalScale }
 
     [Serializable]
     public class Element {
