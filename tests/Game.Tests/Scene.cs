@@ -1,6 +1,4 @@
-// Test helpers: a fresh stand-in scene, objects with components, and serialized fields set as the inspector does.
-using System;
-using System.Reflection;
+// Test helpers: a fresh stand-in scene and objects with components (fields are set with the example's DemoScene.set/get).
 using UnityEngine;
 using Xunit;
 
@@ -19,20 +17,5 @@ namespace Game.Tests {
 
     public static T prefab<T>(string name = null) where T : Component =>
       Host.prefab(name ?? typeof(T).Name).AddComponent<T>();
-
-    public static T set<T>(this T obj, string field, object value) {
-      field_(obj.GetType(), field).SetValue(obj, value);
-      return obj;
-    }
-
-    public static A get<A>(this object obj, string field) => (A) field_(obj.GetType(), field).GetValue(obj);
-
-    static FieldInfo field_(Type t, string name) {
-      for (; t != null; t = t.BaseType) {
-        var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        if (f != null) return f;
-      }
-      throw new ArgumentException($"no field {name}");
-    }
   }
 }
