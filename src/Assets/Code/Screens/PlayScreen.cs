@@ -11,7 +11,7 @@ namespace Assets.Code.Screens {
     static readonly List<Action<Init>> waiting = new List<Action<Init>>();
 
     public static void onPlayScreenInitialized(Action<Init> act) {
-      if (current != null) act(current);
+      if (current != null && current.gameObject) act(current);
       else waiting.Add(act);
     }
 
