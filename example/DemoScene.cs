@@ -9,6 +9,14 @@ using Assets.Code.Currency;
 using Assets.Code.Init;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
+using Assets.Code.Screens.Coins;
+using Assets.Code.Screens.Forwarded;
+using Assets.Code.Screens.ScreenElements;
+using Assets.Code.CarVisuals;
+using Assets.Code.Cars.Customizable;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Data;
+using DG.Tweening;
 using Code.Blocks;
 using com.tinylabproductions.TLPGame.Purchases;
 using UnityEngine;
@@ -49,6 +57,7 @@ public static class DemoScene {
 
   static object add(Type t, GameObject g, int depth = 0) => wire(g.GetComponent(t) ?? g.AddComponent(t), g.transform, depth);
   static T add<T>(string n, Transform parent) where T : Component => (T) add(typeof(T), obj(n, parent));
+  static T wired<T>(this T c) where T : Component => (T) wire(c, c.transform);
 
   // An upgradable asset: initial data and three priced levels, each with its art and its level's multipliers.
   static ScriptableObject upgradable(Type u, string title) {
@@ -57,6 +66,7 @@ public static class DemoScene {
       var d = Activator.CreateInstance(types[0], true).set("_visual", art());
       field(types[0], "_miningSpeedMultiplier")?.SetValue(d, 1f + level);
       field(types[0], "_inventorySizeMultiplier")?.SetValue(d, 1f + level / 2f);
+      field(types[0], "_carSpeed")?.SetValue(d, 1f + level / 4f);
       field(types[0], "_purchasable")?.SetValue(d, ((object) new Purchasable()).set("_purchasePrice", 5 + 5 * level));
       return d;
     }
@@ -97,8 +107,8 @@ public static class DemoScene {
     var dialog = (BuyCoinsDialogBinding) add(typeof(BuyCoinsDialogBinding), Host.prefab("buyCoinsDialog"));
     dialog.set("_buyCoinsButtons", new List<BuyCoinsButton> { add<BuyCoinsButton>("coins100", dialog.transform), add<BuyCoinsButton>("coins550", dialog.transform) });
 
-    var car = obj("car", scene);
-    car.transform.position = new Vector3(0, -5, 0);
+    // The world's car: a prefab with two motor wheels and one part whose animation follows the left wheel.
+    var car = Host.prefab("car");
     Rigidbody2D wheel(string n, float x) {
       var w = obj(n, car.transform).AddComponent<Rigidbody2D>();
       w.transform.localPosition = new Vector3(x, -0.5f, 0);
@@ -109,7 +119,36 @@ public static class DemoScene {
     }
     var body = car.AddComponent<Rigidbody2D>();
     var carBehaviour = car.AddComponent<Car>().set("_body", body).set("_leftWheel", wheel("left wheel", -1)).set("_rightWheel", wheel("right wheel", 1))
-      .set("tiltStrength", 10f).set("maxTiltSpeed", 30f);
+      .set("tiltStrength", 10f).set("maxTiltSpeed", 30f).set("loseWhenFlippedOver", true);
+    var animation = add<CarAnimationWithSkeletonAnimation>("wheel animation", car.transform);
+    animation.animatorSpeedRatio = 0.01f;
+    add<CarPartSprites>("part", car.transform).set("carAnimations", new CarAnimationBase[] { animation });
+
+    // The world: three advanced levels with their achievements, its level select and finished screens and its car.
+    var world = obj("world", scene).AddComponent<WorldBinding>();
+    WorldBinding.LevelAchievments achievements(int level, WorldBinding.AchievementType type, int value) => new WorldBinding.LevelAchievments {
+      sceneRef = new RuntimeSceneRef().set("_sceneName", $"demo Level {level}"),
+      achievement1 = new WorldBinding.Achievment { type = WorldBinding.AchievementType.TIME, value = 30 + 30 * level },
+      achievement2 = new WorldBinding.Achievment { type = type, value = value }
+    };
+    var levelSelect = Host.prefab("levelSelect").AddComponent<LevelSelectScreenAdvanced>();
+    var levelButtons = Enumerable.Range(1, 3).Select(i => add<UIClickForwarder>("level " + i, levelSelect.transform)).ToArray();
+    levelSelect.set("levelSelectPanel", obj("levels", levelSelect.transform).AddComponent<LevelSelectPanelBase>()
+      .set("_world", world).set("_levelButtons", levelButtons)).wired();
+    world.set("_prefix", "demo").set("_numberOfLevels", 3).set("_advancedMode", true).set("_carPhysics", carBehaviour)
+      .set("_levelSelectScreenPrefab", levelSelect)
+      .set("_finishScreenPrefab", add(typeof(LevelFinishedScreenAdvanced), Host.prefab("levelFinished")))
+      .set("achievements", new List<WorldBinding.LevelAchievments> {
+        achievements(1, WorldBinding.AchievementType.STAR, 0), achievements(2, WorldBinding.AchievementType.BACKFLIPS, 2)
+      }).wired();
+
+    // The level's items: the level is won when every one of them is gone.
+    var items = Host.prefab("levelItems").AddComponent<ItemsToCollect>();
+    items.set("_list", new[] { obj("star", items.transform), obj("coin", items.transform) });
+
+    var start = obj("startScreen", scene).AddComponent<StartScreen>()
+      .set("promoGamePlaces", new List<Transform> { obj("promo 1", scene).transform, obj("promo 2", scene).transform }).wired();
+    var buyBox = obj("buyBoxButton", scene).AddComponent<BuyBoxButton>().set("enabledBoxAnimations", new DOTweenAnimation[0]).wired();
 
     var init = obj("game", scene).AddComponent<GameInit>();
     foreach (var f in typeof(GameInit).GetFields(Fields)) {
@@ -128,7 +167,13 @@ public static class DemoScene {
       .set("gameCamera", add<Camera>("gameCamera", scene)).set("grid", add<BlockGridManager>("grid", scene))
       .set("inventory", add<BlockInventory>("inventory", scene)).set("actionIndicator", indicator)
       .set("playScreen", add<PlayScreen>("playScreen", scene)).set("pausePanel", add<MinecraftPausePanelBinding>("pausePanel", scene))
-      .set("buyCoinsDialogPrefab", dialog).set("car", carBehaviour);
+      .set("buyCoinsDialogPrefab", dialog).set("carStartPoint", obj("carStart", scene).transform).set("levelItemsPrefab", items)
+      .set("world", world).set("startScreen", start).set("noAdsScreen", add<NoAdsScreen>("noAdsScreen", scene))
+      .set("noAdsIAP", new PermanentIAP("no_ads", 299, "No ads")).set("backButton", add<BackButton>("backButton", scene))
+      .set("buyCoinsScreen", add<BuyCoinsScreen>("buyCoinsScreen", scene)).set("coinsView", add<GameCoinsView>("coinsView", scene))
+      .set("showCoinsPlusIcon", true).set("buyBoxButton", buyBox).set("lotteryBoxPrice", 150).set("canvasCamera", add<Camera>("canvasCamera", scene))
+      .set("xPromoGames", new[] { new GameInit.XPromoGame { url = "https://example.com/other-game", icon = new Texture2D(1, 1) } });
+    init.get<Transform>("carStartPoint").position = new Vector3(0, -5, 0);
     root.SetActive(true);
     return init;
   }

@@ -22,7 +22,7 @@ static class Program {
 
   static string cell(int x, int y) => game.get<BlockGridManager>("grid").getBlock(new Point2D(x, y)).fold("empty", b => b.blockType.name);
 
-  static void click(object o, string forwarder) => o.get<UIClickForwarder>(forwarder).OnPointerClick(new PointerEventData());
+  internal static void click(object o, string forwarder) => o.get<UIClickForwarder>(forwarder).OnPointerClick(new PointerEventData());
 
   // A finger on the game camera (orthographic, size 5, at the origin, 1920x1080 screen) over a world point, held
   // for some frames or until the cell is empty; returns the frames held.
@@ -80,16 +80,13 @@ static class Program {
     Host.steps(5);
     Console.WriteLine($"shop tab: buy {button.amount.text} coins for {button.price.text} pressed, billing answers unpaid: coins {coins.coins}");
 
-    var car = game.get<Assets.Code.BaseCar>("car");
-    Console.WriteLine($"car at x {car.body.position.x:F2}");
-    Host.setKey(KeyCode.RightArrow, true);
-    for (var i = 0; i < 3; i++) {
-      Host.steps(20);
-      Console.WriteLine($"right arrow held {20 * (i + 1)} frames: car at x {car.body.position.x:F2}, speed {car.body.velocity.x:F2}, angle {car.body.rotation:F0}");
-    }
-    Host.setKey(KeyCode.RightArrow, false);
-    Host.steps(30);
-    Console.WriteLine($"released 30 frames: car at x {car.body.position.x:F2}, speed {car.body.velocity.x:F2}");
+    var flow = new Flow(game);
+    flow.startToFirstWin();
+    click(icon("toolsGridLayout", 1), "_clickForwarder");
+    click(shop, "upgradeClickForwarder");
+    Console.WriteLine($"shop: car speed upgraded: coins {coins.coins}, {level("car speed")}, boost {game.upgradeModels.carSpeed.currentLevel.value.data.carSpeed:F2}");
+    flow.secondWinNextAndLoss();
+    flow.noAdsBuyCoinsAndNoFuel(() => click(game.get<MinecraftPausePanelBinding>("pausePanel"), "noAds"));
     return 0;
   }
 }

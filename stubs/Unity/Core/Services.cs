@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 namespace UnityEngine {
-  public enum KeyCode { R = 114, RightArrow = 275, LeftArrow = 276, Mouse0 = 323 }
+  public enum KeyCode { Escape = 27, R = 114, RightArrow = 275, LeftArrow = 276, Mouse0 = 323 }
 
   public static class Input {
     static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), last = new HashSet<KeyCode>(),

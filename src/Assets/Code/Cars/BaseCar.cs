@@ -40,6 +40,7 @@ namespace Assets.Code {
     public float calculatedBoost { get; private set; } = 1;
 
     public abstract Option<ICarUsingLevelNumber> asCarUsingLevelNumber { get; }
+    public abstract int framesSinceWheelCollision { get; }
 
     protected abstract void updatePhysicsInner(DriveMode driveMode, float tilt, bool wheelsInAir);
 

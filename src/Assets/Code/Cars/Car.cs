@@ -32,6 +32,7 @@ namespace Assets.Code {
     [SerializeField] private float movingVelocityThreshold = 3;
 
     int framesSinceRBCollision;
+    public override int framesSinceWheelCollision => framesSinceRBCollision;
     float lastWheelLeftCollision;
     float lastMoveTime;
 

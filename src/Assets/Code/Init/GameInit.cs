@@ -1,5 +1,3 @@
-// The game's bootstrap: one per scene, it creates the models and the Init classes of the parts the scene holds
-// (a part left empty is not in this scene) and connects what they hand out.
 using System;
 using System.Collections;
 using System.Collections.Immutable;
@@ -8,6 +6,10 @@ using Assets.Code.Configuration;
 using Assets.Code.Currency;
 using Assets.Code.Models;
 using Assets.Code.Ads.GreedyGame;
+using Assets.Code.Cars.assets;
+using Assets.Code.Cars.Customizable;
+using Assets.Code.Configuration.ConfigClasses;
+using Assets.Code.GameType;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.Coins;
@@ -17,11 +19,13 @@ using Assets.Code.Screens.Forwarded;
 using Assets.Code.UI;
 using Assets.Code.Utils;
 using Assets.modules.code_events.Events;
+using Assets.modules.module_sounds;
 using Assets.modules.puzzle;
 using Assets.modules.screen_controller;
 using Code.Blocks;
 using Code.Blocks.MinecraftUpgradables;
 using com.tinylabproductions.TLPGame.AdNetworks;
+using com.tinylabproductions.TLPGame.Analytics;
 using com.tinylabproductions.TLPGame.Configuration;
 using com.tinylabproductions.TLPGame.Init;
 using com.tinylabproductions.TLPGame.Purchases;
@@ -30,6 +34,7 @@ using com.tinylabproductions.TLPLib.Concurrent;
 using com.tinylabproductions.TLPLib.Configuration;
 using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.dispose;
+using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;
 using com.tinylabproductions.TLPLib.Pools;
 using JetBrains.Annotations;
@@ -98,27 +103,31 @@ namespace Assets.Code.Init {
     [SerializeField] Sprite playIcon;
     [SerializeField] XPromoGame[] xPromoGames = new XPromoGame[0];
     [SerializeField] NoAdsScreen noAdsScreen;
+    [SerializeField] PermanentIAP noAdsIAP;
+    [SerializeField] BackButton backButton;
     [SerializeField] WorldBinding world;
-    [SerializeField] LevelSelectScreenAdvanced levelSelect;
     [SerializeField] Camera canvasCamera;
-    [SerializeField] LevelFinishedScreenAdvanced levelFinished;
+    [SerializeField] CarMaterialFactory carMaterialFactory;
 
     [Header("Puzzle")]
     [SerializeField] PuzzleBox puzzle;
     [SerializeField] DraggablePuzzlePart puzzlePartPrefab;
     [SerializeField] RectTransform puzzleZone;
 
-    [Header("Car")]
-    [SerializeField] BaseCar car;
+    [Header("Level")]
+    [SerializeField] Transform carStartPoint;
+    [SerializeField] ItemsToCollect levelItemsPrefab;
 
     readonly DisposableTracker tracker = new DisposableTracker();
     readonly Subject<ScreenEvent> _events = new Subject<ScreenEvent>();
     readonly Subject<PurchasesInitPartFKRs.BuyingCoins> coinButtonPressed = new Subject<PurchasesInitPartFKRs.BuyingCoins>();
-    readonly IRxRef<bool> somethingPurchased = RxRef.a(false);
+    readonly PrefVal<bool> somethingPurchased = PrefVal.player.boolean("something purchased", false);
+    readonly PrefVal<bool> levelFinishedOnce = PrefVal.player.boolean("level finished once", false);
     readonly IRxRef<ScreenPosition> mouse = RxRef.a(new ScreenPosition(Vector2.zero));
     readonly IRxRef<int> _puzzlePartsSlotted = RxRef.a(0);
     public readonly TLPIAB iab = new TLPIAB();
     public readonly TLPAds ads = new TLPAds();
+    public readonly TLPAnalytics analytics = new TLPAnalytics();
 
     public IObservable<ScreenEvent> events => _events;
     public IRxVal<int> puzzlePartsSlotted => _puzzlePartsSlotted;
@@ -128,8 +137,20 @@ namespace Assets.Code.Init {
     public BlockInventory.Init blockInventory { get; private set; }
     public BlockActionIndicator.Init blockActionIndicator { get; private set; }
     public MinecraftPausePanelBinding.Init minecraftPausePanel { get; private set; }
+    public ScreenController<ScreensEnum> screens { get; private set; }
+    public WorldModel worldModel { get; private set; }
+    public BaseCar car { get; private set; }
+    public ItemsToCollect levelItems { get; private set; }
 
     Option<Coroutine> mining = Option<Coroutine>.None;
+    StartScreen.Init start;
+    LevelSelectScreen.Init levelSelect;
+    PlayScreen.Init play;
+    LevelFinishedScreenNormal.Init levelFinished;
+    BuyCoinsScreen.Init buyCoins;
+    NoAdsScreen.Init noAds;
+    LevelId level;
+    bool playing;
 
     void Awake() {
       coins = new GameCoinsModel(startingCoins);
@@ -140,9 +161,8 @@ namespace Assets.Code.Init {
         Pair.a(creatureSpawner, creatureSpawnerBlock), Pair.a(rocket, rocketBlock), Pair.a(drill, drillBlock),
         Pair.a(sponge, spongeBlock), Pair.a(turret, turretBlock), Pair.a(laser, laserBlock)
       );
-      fuel = new AdvancedGameModel(
-        Config.parse(config.text, AdvancedMotoGameConfig.parser).advancedSettings, somethingPurchased
-      );
+      var gameConfig = Config.parse(config.text, AdvancedMotoGameConfig.parser);
+      fuel = new AdvancedGameModel(gameConfig.advancedSettings, somethingPurchased);
       coinButtonPressed.subscribe(tracker, buying => purchase(buying.iap, () => {
         coins.savedCoins += buying.iap.totalAmount;
         coins.saveOnDisk();
@@ -158,13 +178,17 @@ namespace Assets.Code.Init {
         Future.successful(ads), coins
       );
 
-      if (buyCoinsScreen) tracker.track(new BuyCoinsScreen.Init(
-        buyCoinsScreen, createBuyCoinsDialog, coinCollectSound, _events, coins, buyCoinsScreen.transform.position,
+      var view = coinsView
+        ? new GameCoinsView.Init(coinsView, coins.viewCoinsRx, RxVal.cached(showCoinsPlusIcon), gameCoinSprite) : null;
+      if (view != null) view.onBuyCoinsClicked.subscribe(tracker, _ => show(buyCoins));
+      if (buyCoinsScreen) tracker.track(buyCoins = new BuyCoinsScreen.Init(
+        buyCoinsScreen, createBuyCoinsDialog, coinCollectSound, _events, coins,
+        view != null ? view.iconPosition : buyCoinsScreen.transform.position,
         new GameObjectPool<GameObject>(() => Instantiate(coinPrefab), go => go), gameCoinSprite
       ));
-      if (coinsView) new GameCoinsView.Init(coinsView, coins.viewCoinsRx, RxVal.cached(showCoinsPlusIcon), gameCoinSprite);
-      if (buyBoxButton) new BuyBoxButton.Init(buyBoxButton, coins.savedCoinsRx, lotteryBoxPrice, RxVal.cached(freeBoxes));
-      if (startScreen) tracker.track(new StartScreen.Init(
+      if (buyBoxButton)
+        new BuyBoxButton.Init(buyBoxButton, coins.savedCoinsRx, lotteryBoxPrice, RxVal.cached(freeBoxes)).isActive.value = true;
+      if (startScreen) tracker.track(start = new StartScreen.Init(
         startScreen,
         new DelayedInitSubsystem<TLPXPromoStatefulConfig>(() => new TLPXPromoStatefulConfig(
           new XPromoShared(Color.white),
@@ -174,14 +198,40 @@ namespace Assets.Code.Init {
         Option<LogoUIBinding>.None, playIcon, _events, Option<GreedyGamePromotion.Init>.None,
         Option<StartScreen.Init.CreateMiniGameButton>.None, new UnlockedFeatures(showExternalLinks: true)
       ));
-      if (noAdsScreen) new NoAdsScreen.Init(noAdsScreen);
-      if (levelSelect) tracker.track(new LevelSelectScreenAdvanced.Init(levelSelect, _events, new WorldModel(world), canvasCamera, mouse));
-      if (levelFinished) new LevelFinishedScreenAdvanced.Init(levelFinished, _events, Future.successful(ads));
+      if (start != null) {
+        start.setTLPXPromoVisible(true);
+        start.start.onClick.subscribe(tracker, _ => show(levelSelect));
+      }
+      if (noAdsScreen) {
+        tracker.track(noAds = new NoAdsScreen.Init(noAdsScreen));
+        noAds.unlockClicked.subscribe(tracker, _ => purchase(noAdsIAP, screens.back));
+        noAds.closeClicked.subscribe(tracker, _ => screens.back());
+      }
+      if (backButton) {
+        backButton.button.onDown.subscribe(tracker, _ => backButton.buttonPressed.invoke());
+        backButton.button.onUp.subscribe(tracker, _ => {
+          backButton.buttonReleased.invoke();
+          screens.back();
+        });
+      }
+      if (world) {
+        world.init();
+        worldModel = new WorldModel(world);
+        tracker.track(levelSelect = Instantiate(world.levelSelectScreenPrefab, transform)
+          .createScreen(_events, worldModel, canvasCamera, mouse));
+        levelSelect.levelStart.subscribe(tracker, startLevel);
+        tracker.track(levelFinished = Instantiate(world.finishScreenPrefab, transform).createScreen(
+          _events, worldModel, gameConfig, new GameConfigCommon(), analytics, coins.some(), Option<SoundInfo>.None,
+          Future.successful(ads), carMaterialFactory, Option<CurrencyModule>.None
+        ));
+      }
       if (puzzle) createPuzzle();
+      if (playScreen) tracker.track(play = new PlayScreen.Init(playScreen));
+      screens = new ScreenController<ScreensEnum>(
+        new IUsableScreen<ScreensEnum>[] { start, levelSelect, play, levelFinished, buyCoins, noAds }.Where(s => s != null)
+      );
 
       if (!grid) return;
-      var play = new PlayScreen.Init(playScreen);
-      tracker.track(play);
       blockInventory = new BlockInventory.Init(
         inventory, RxVal.cached(true),
         type => upgradeModels.backpack.currentLevel.map(
@@ -201,12 +251,12 @@ namespace Assets.Code.Init {
       );
     }
 
-    void Start() {
-      if (car) car.init(true, Option<WorldBinding.PlayerHp>.None, Option<CarInitData>.None);
-    }
+    void Start() => show(start);
 
     void Update() {
       mouse.value = new ScreenPosition(Input.mousePosition);
+      if (Input.GetKeyDown(KeyCode.Escape)) screens.back();
+      if (playing && car.lost) finishLevel(false);
       if (car) car.driveMode =
         Input.GetKey(KeyCode.RightArrow) ? BaseCar.DriveMode.AccelerateForward
         : Input.GetKey(KeyCode.LeftArrow) ? BaseCar.DriveMode.AccelerateBackward
@@ -216,7 +266,53 @@ namespace Assets.Code.Init {
       if (Input.GetMouseButtonUp(0) && mining.isSome) stopMining(BlockActionIndicator.CompletionState.Cancelled);
     }
 
+    void LateUpdate() {
+      if (!car) return;
+      foreach (var part in car.GetComponentsInChildren<CarPartSprites>())
+        part.lateUpdate(
+          car, car.gameObject.GetComponentSafe<CarAudioPlayer>(), car.driveMode, car.framesSinceWheelCollision
+        );
+    }
+
     void OnDestroy() => tracker.Dispose();
+
+    void show(IUsableScreen<ScreensEnum> screen) {
+      if (screen != null) screens.show(screen);
+    }
+
+    // A level is played in this scene: the world's car starts afresh at its start point, the level's items anew.
+    void startLevel(LevelId id) {
+      if (world.advancedMode) {
+        if (fuel.currentFuel.value <= 0) {
+          show(levelSelect);
+          (levelSelect as LevelSelectScreenAdvanced.Init)?.showRefillPanel();
+          return;
+        }
+        fuel.useFuel();
+      }
+      level = id;
+      playing = true;
+      if (car) Destroy(car.gameObject);
+      car = Instantiate(world.carPhysics, carStartPoint.position, carStartPoint.rotation);
+      car.init(
+        true, world.playerStartingHp, new CarInitData(upgradeModels.carSpeed.currentLevel.value.data.carSpeed).some()
+      );
+      foreach (var part in car.GetComponentsInChildren<CarPartSprites>()) part.init();
+      if (levelItems) Destroy(levelItems.gameObject);
+      var items = levelItems = Instantiate(levelItemsPrefab);
+      items.allItemsCollected.strict.onComplete(_ => { if (playing && levelItems == items) finishLevel(true); });
+      show(play);
+    }
+
+    void finishLevel(bool won) {
+      playing = false;
+      if (won) worldModel.levelCompleted(level);
+      levelFinished.prepareForShowing(
+        level, new LevelCompletedNormalData(new LevelCompletedCommonData(won)), !levelFinishedOnce.value
+      );
+      levelFinishedOnce.value = true;
+      show(levelFinished);
+    }
 
     // A touch on the grid mines the block there, or places the selected block type on an empty cell.
     public void touch(Vector3 worldPos) {
@@ -293,6 +389,15 @@ namespace Assets.Code.Init {
     }
 
     void onScreenEvent(ScreenEvent e) {
+      var next = new LevelId(level.world, new LevelNumber(level.level.value + 1));
+      if (e is ScreenEventRestartClicked) startLevel(level);
+      else if (e is ScreenEventNextLevelClicked && worldModel.canPlayLevel(next)) startLevel(next);
+      else if (e is ScreenEventNextLevelClicked || e is ScreenEventContinueClicked) show(levelSelect);
+      else if (e is ScreenEventHomeClicked) show(start);
+      else if (e is ScreenEventBackClicked) screens.back();
+      else if (e is ScreenEventNoAdsClicked) show(noAds);
+      else if (e is ScreenEventMoreGamesClicked more)
+        foreach (var game in more.game) StartScreen.openUrl(game.app.url, analytics);
       if (!(e is ScreenEventRefillClicked refill)) return;
       switch (refill.mode) {
         case ScreenEventRefillClicked.Mode.Free:
@@ -312,6 +417,7 @@ namespace Assets.Code.Init {
       iab.purchase(iap).onComplete(result => {
         if (result != PurchaseResult.Paid) return;
         somethingPurchased.value = true;
+        somethingPurchased.save();
         onPaid();
       });
 

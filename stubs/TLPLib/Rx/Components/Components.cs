@@ -16,7 +16,13 @@ namespace com.tinylabproductions.TLPLib.Components {
     }
   }
 
-  public class UIDownUpForwarder : MonoBehaviour { }
+  public class UIDownUpForwarder : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
+    readonly Subject<Unit> _onDown = new Subject<Unit>(), _onUp = new Subject<Unit>();
+    public IObservable<Unit> onDown => _onDown;
+    public IObservable<Unit> onUp => _onUp;
+    public void OnPointerDown(PointerEventData eventData) => _onDown.push(F.unit);
+    public void OnPointerUp(PointerEventData eventData) => _onUp.push(F.unit);
+  }
 
   public class InvisibleUIClickEventsReceiver : MonoBehaviour { }
 }

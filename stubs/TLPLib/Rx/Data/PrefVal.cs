@@ -59,6 +59,9 @@ namespace com.tinylabproductions.TLPLib.Data {
     public PrefVal<int> integer(string key, int defaultValue) =>
       new PrefVal<int>(PlayerPrefs.GetInt(key, defaultValue), v => PlayerPrefs.SetInt(key, v));
 
+    public PrefVal<bool> boolean(string key, bool defaultValue) =>
+      new PrefVal<bool>(PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0, v => PlayerPrefs.SetInt(key, v ? 1 : 0));
+
     public PrefVal<DateTime> dateTime(string key, DateTime defaultValue) =>
       custom(key, defaultValue, dateTimeRW);
 
