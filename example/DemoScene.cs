@@ -16,6 +16,7 @@ using Assets.Code.CarVisuals;
 using Assets.Code.Cars.Customizable;
 using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Data;
+using Assets.modules.puzzle;
 using DG.Tweening;
 using Code.Blocks;
 using com.tinylabproductions.TLPGame.Purchases;
@@ -31,8 +32,8 @@ public static class DemoScene {
   static O some<O>(object v) where O : new() => new O().set("_isSome", true).set("_value", v);
   static Sprite art() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 
-  static GameObject obj(string n, Transform parent) {
-    var g = new GameObject(n);
+  static GameObject obj(string n, Transform parent, params Type[] components) {
+    var g = new GameObject(n, components);
     g.transform.SetParent(parent, false);
     return g;
   }
@@ -148,6 +149,15 @@ public static class DemoScene {
 
     var start = obj("startScreen", scene).AddComponent<StartScreen>()
       .set("promoGamePlaces", new List<Transform> { obj("promo 1", scene).transform, obj("promo 2", scene).transform }).wired();
+    // A 2x2 puzzle of a 4x4 texture, and a stream that spawns a dirt block every 2 seconds.
+    var puzzle = ScriptableObject.CreateInstance<PuzzleBox>();
+    puzzle.texture = new Texture2D(4, 4);
+    puzzle.puzzleColumnCount = puzzle.puzzleRowCount = 2;
+    puzzle.puzzleWorldHeight = 2;
+    var part = Host.prefab("puzzlePart", typeof(RectTransform)).AddComponent<DraggablePuzzlePart>();
+    part.set("_renderer", part.gameObject.AddComponent<MeshRenderer>()).wired();
+    obj("stream", scene).AddComponent<BlockStream>().set("spawn", dirt.baseBlock).set("_spawnTime", 2f).transform.position = new Vector3(6, 0, 0);
+
     var buyBox = obj("buyBoxButton", scene).AddComponent<BuyBoxButton>().set("enabledBoxAnimations", new DOTweenAnimation[0]).wired();
 
     var init = obj("game", scene).AddComponent<GameInit>();
@@ -172,6 +182,8 @@ public static class DemoScene {
       .set("noAdsIAP", new PermanentIAP("no_ads", 299, "No ads")).set("backButton", add<BackButton>("backButton", scene))
       .set("buyCoinsScreen", add<BuyCoinsScreen>("buyCoinsScreen", scene)).set("coinsView", add<GameCoinsView>("coinsView", scene))
       .set("showCoinsPlusIcon", true).set("buyBoxButton", buyBox).set("lotteryBoxPrice", 150).set("canvasCamera", add<Camera>("canvasCamera", scene))
+      .set("puzzle", puzzle).set("puzzlePartPrefab", part)
+      .set("puzzleZone", obj("puzzleZone", scene, typeof(RectTransform)).transform)
       .set("xPromoGames", new[] { new GameInit.XPromoGame { url = "https://example.com/other-game", icon = new Texture2D(1, 1) } });
     init.get<Transform>("carStartPoint").position = new Vector3(0, -5, 0);
     root.SetActive(true);

@@ -5,6 +5,7 @@ using Assets.Code.Blocks;
 using Assets.Code.Currency;
 using Assets.Code.Init;
 using Assets.Code.Screens.Bindings;
+using Assets.modules.puzzle;
 using Code.Blocks;
 using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Data;
@@ -50,13 +51,21 @@ static class Program {
     Console.WriteLine($"touch (1,0) released after 10 frames: mining cancelled, cell (1,0) {cell(1, 0)}, inventory {inventory()}");
     var frames = touch(1, 0, 200);
     Console.WriteLine($"touch (1,0) held: dirt mined with the shovel in {frames} frames, cell (1,0) {cell(1, 0)}, inventory {inventory()}");
+    var indicator = game.get<BlockActionIndicator>("actionIndicator").transform;
     frames = touch(1, -1, 200);
-    Console.WriteLine($"touch (1,-1) held: stone mined with the pickaxe in {frames} frames, cell (1,-1) {cell(1, -1)}, inventory {inventory()}");
+    Console.WriteLine($"touch (1,-1) held: stone mined with the pickaxe in {frames} frames, indicator at ({indicator.position.x}, {indicator.position.y}), cell (1,-1) {cell(1, -1)}, inventory {inventory()}");
 
     var dirt = game.blockInventory.blocksOwned.Keys.First(t => t.name == "dirt");
+    // A finger on the dirt slot, over the grid cell (1,-1): the inventory takes the touch, the grid does not.
+    Host.setMouse(new Vector3(960 + 108, 540 - 108, 0));
+    Host.setKey(KeyCode.Mouse0, true);
     click(game.blockInventory.blocksOwned[dirt].slotView, "clickForwarder");
+    Host.step();
+    Host.setKey(KeyCode.Mouse0, false);
+    Host.step();
+    Console.WriteLine($"dirt slot tapped over the empty cell (1,-1): cell (1,-1) {cell(1, -1)}, inventory {inventory()}");
     touch(3, 0, 1);
-    Console.WriteLine($"dirt slot picked, touch (3,0): placed, cell (3,0) {cell(3, 0)}, inventory {inventory()}");
+    Console.WriteLine($"touch (3,0): dirt placed, cell (3,0) {cell(3, 0)}, inventory {inventory()}");
     touch(4, 0, 1);
     Console.WriteLine($"touch (4,0): the stone slot is now selected, placed, cell (4,0) {cell(4, 0)}, inventory {inventory()}");
     touch(5, 0, 1);
@@ -73,6 +82,11 @@ static class Program {
     frames = touch(2, -1, 200);
     Console.WriteLine($"touch (2,-1) held: stone mined with the better pickaxe in {frames} frames, cell (2,-1) {cell(2, -1)}, inventory {inventory()}");
 
+    var stream = game.transform.parent.GetComponentInChildren<BlockStream>();
+    Console.WriteLine($"after {Time.time:F1} s the stream at (6,0) has spawned {stream.transform.childCount} {stream.GetComponentInChildren<Block>().blockType.name} blocks on its own");
+    var part = game.get<RectTransform>("puzzleZone").GetComponentInChildren<DraggablePuzzlePart>();
+    var uv = part.GetComponent<MeshFilter>().mesh.uv;
+    Console.WriteLine($"puzzle: {game.get<RectTransform>("puzzleZone").childCount} parts; the first shows uv ({uv[0].x}, {uv[0].y})-({uv[2].x}, {uv[2].y}) of the {part.renderer.sharedMaterial.mainTexture.width}x{part.renderer.sharedMaterial.mainTexture.height} texture");
     var shopTab = game.get<MinecraftPausePanelBinding>("pausePanel").get<MinecraftPausePanelBinding.Tab>("shopTab");
     click(shopTab.header, "_clickForwarder");
     var button = shopTab.panel.GetComponentInChildren<BuyCoinsButton>();

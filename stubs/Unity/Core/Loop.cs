@@ -54,7 +54,7 @@ namespace UnityEngine {
 
     public static void setKey(KeyCode key, bool down) => Input.set(key, down);
     public static void setMouse(Vector3 screenPos) => Input.mousePosition = screenPos;
-    public static GameObject prefab(string name) => new GameObject(name) { asset = true };
+    public static GameObject prefab(string name, params Type[] components) => new GameObject(name, components) { asset = true };
     public static void setResource(string path, Object asset) => Resources.assets[path] = asset;
   }
 

@@ -150,7 +150,7 @@ namespace Assets.Code.Init {
     BuyCoinsScreen.Init buyCoins;
     NoAdsScreen.Init noAds;
     LevelId level;
-    bool playing;
+    bool playing, inventoryTookTouch;
 
     void Awake() {
       coins = new GameCoinsModel(startingCoins);
@@ -232,12 +232,8 @@ namespace Assets.Code.Init {
       );
 
       if (!grid) return;
-      blockInventory = new BlockInventory.Init(
-        inventory, RxVal.cached(true),
-        type => upgradeModels.backpack.currentLevel.map(
-          level => (uint) (type.maxSizeInInventory * level.data.inventorySizeMultiplier)
-        )
-      );
+      blockInventory = new BlockInventory.Init(inventory, RxVal.cached(true), maxInInventory);
+      blockInventory.inventoryTouch.subscribe(tracker, _ => inventoryTookTouch = true);
       blockActionIndicator = new BlockActionIndicator.Init(actionIndicator, upgradeModels);
       minecraftPausePanel = new MinecraftPausePanelBinding.Init(
         pausePanel, upgradeModels, play, createBuyCoinsDialog, coins, somethingPurchased.map(p => !p), _events,
@@ -261,8 +257,12 @@ namespace Assets.Code.Init {
         Input.GetKey(KeyCode.RightArrow) ? BaseCar.DriveMode.AccelerateForward
         : Input.GetKey(KeyCode.LeftArrow) ? BaseCar.DriveMode.AccelerateBackward
         : BaseCar.DriveMode.Nothing;
+      foreach (var stream in BlockStream.instances.active)
+        if ((int) (Time.time / stream.spawnTime) > (int) ((Time.time - Time.deltaTime) / stream.spawnTime)) stream.spawnBlock();
       if (!grid) return;
-      if (Input.GetMouseButtonDown(0)) touch(gameCamera.ScreenToWorldPoint(Input.mousePosition));
+      // A touch that the inventory took (the UI gets it first) is not also a touch on the grid.
+      if (Input.GetMouseButtonDown(0) && !inventoryTookTouch) touch(gameCamera.ScreenToWorldPoint(Input.mousePosition));
+      inventoryTookTouch = false;
       if (Input.GetMouseButtonUp(0) && mining.isSome) stopMining(BlockActionIndicator.CompletionState.Cancelled);
     }
 
@@ -347,6 +347,7 @@ namespace Assets.Code.Init {
     IEnumerator mine(Block block, BlockType.Mineable mineable) {
       var tool = mineable.mineableWith;
       var seconds = mineable.blockHp / toolModel(tool).currentLevel.value.data.miningSpeedMultiplier;
+      blockActionIndicator.setPosition(block.transform.position);
       blockActionIndicator.invokeStart(tool);
       blockActionIndicator.startBreakingIndicator();
       blockActionIndicator.startMiningVFX(block, tool);
@@ -361,10 +362,7 @@ namespace Assets.Code.Init {
       Destroy(block.gameObject);
       foreach (var obtainable in mineable.obtainableBlock.value) {
         var type = obtainable.blockType;
-        var room = (uint) Mathf.Max(
-          0, (int) (type.maxSizeInInventory * upgradeModels.backpack.currentLevel.value.data.inventorySizeMultiplier)
-             - (int) blockInventory.amountOfBlocks(type)
-        );
+        var room = (uint) Mathf.Max(0, (int) maxInInventory(type).value - (int) blockInventory.amountOfBlocks(type));
         if (room > 0) blockInventory.addBlocks(type, Math.Min(room, mineable.singleMineValue));
         if (room < mineable.singleMineValue)
           foreach (var effect in obtainable.inventoryIsFullEffect.value)
@@ -377,6 +375,10 @@ namespace Assets.Code.Init {
       mining = Option<Coroutine>.None;
       blockActionIndicator.invokeCompletion(state);
     }
+
+    IRxVal<uint> maxInInventory(BlockType type) => upgradeModels.backpack.currentLevel.map(
+      level => (uint) (type.maxSizeInInventory * level.data.inventorySizeMultiplier)
+    );
 
     UpgradeModel<MiningSpeedData, MiningSpeedDataWithPrice> toolModel(MiningTools.MiningTool tool) {
       switch (tool) {
@@ -421,15 +423,28 @@ namespace Assets.Code.Init {
         onPaid();
       });
 
+    // Each part is the quad of its cell, showing that cell of the puzzle's texture.
     void createPuzzle() {
       var size = puzzle.puzzleWorldHeight / puzzle.puzzleRowCount;
+      var material = new Material(Shader.Find("Unlit/Texture")) { mainTexture = puzzle.texture };
       for (var y = 0; y < puzzle.puzzleRowCount; y++)
       for (var x = 0; x < puzzle.puzzleColumnCount; x++) {
+        var uv = new Vector2((float) x / puzzle.puzzleColumnCount, (float) y / puzzle.puzzleRowCount);
+        var uvSize = new Vector2(1f / puzzle.puzzleColumnCount, 1f / puzzle.puzzleRowCount);
+        var mesh = new Mesh {
+          vertices = new[] {
+            new Vector3(-size / 2, -size / 2, 0), new Vector3(-size / 2, size / 2, 0),
+            new Vector3(size / 2, size / 2, 0), new Vector3(size / 2, -size / 2, 0)
+          },
+          uv = new[] { uv, uv + new Vector2(0, uvSize.y), uv + uvSize, uv + new Vector2(uvSize.x, 0) },
+          triangles = new[] { 0, 1, 2, 0, 2, 3 }
+        };
         var part = new DraggablePuzzlePart.Init(
-          Instantiate(puzzlePartPrefab, puzzleZone), new Point2D(x, y), new Mesh(),
+          Instantiate(puzzlePartPrefab, puzzleZone), new Point2D(x, y), mesh,
           new Vector2((x + 0.5f) * size, (y + 0.5f) * size), puzzleZone, size,
           () => _puzzlePartsSlotted.value++, () => { }, () => { }
         );
+        part.backing.renderer.sharedMaterial = material;
         tracker.track(part);
       }
     }
