@@ -31,7 +31,7 @@ using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests {
-  public class Counter : CodeEvent { public int n; public override void invoke() => n++; }
+  public class Counter { public int n; public void inc() => n++; }
 
   public class MinecraftTests {
     public MinecraftTests() => Scene.reset();
@@ -44,7 +44,7 @@ namespace Game.Tests {
       return s;
     }
 
-    static CodeEvent[] evs(out Counter c) => new CodeEvent[] { c = Scene.add<Counter>() };
+    static CodeEvent[] evs(out Counter c) => new[] { Scene.ev((c = new Counter()).inc) };
 
     static string logged(Action a) {
       var w = new StringWriter();
@@ -308,13 +308,13 @@ namespace Game.Tests {
       var particles = Scene.add<ParticleSystem>();
       bindings.SetValue(Activator.CreateInstance(binding).set("_blockType", dirt).set("_onImpact", evs(out var impact)).set("_particles", new[] { particles }), 0);
       vfx.set("_blockBindingParameters", bindings);
-      var fx = new[] { "pickaxe", "axe", "shovel", "waterBucket", "lavaBucket" }.Select(n => {
+      var (starts, stops) = (new Counter[5], new Counter[5]);
+      var fx = new[] { "pickaxe", "axe", "shovel", "waterBucket", "lavaBucket" }.Select((n, i) => {
         var e = Scene.add<VisualMineEffect>(n);
         e.get<object>("_toolRotateTweenParameters").set("_targets", new[] { node(e, "tool") }).set("_endValue", new Vector3(0, 0, 90));
         prefab.set(n, e);
-        return e.set("_spriteRenderer", e.gameObject.AddComponent<SpriteRenderer>()).set("_onStart", evs(out _)).set("_onStop", evs(out _));
+        return e.set("_spriteRenderer", e.gameObject.AddComponent<SpriteRenderer>()).set("_onStart", evs(out starts[i])).set("_onStop", evs(out stops[i]));
       }).ToArray();
-      int fired(CodeEvent[] e) => ((Counter) e[0]).n;
       prefab.set("breakingIndicatorGameObject", image.gameObject).set("breakingIndicatorImage", image)
         .set("onActionStart", evs(out var start)).set("onActionCompleted", evs(out var completed)).set("onActionCancelled", evs(out var cancelled))
         .set("onActionInvalid", evs(out var invalid)).set("onActionInterrupted", evs(out var interrupted));
@@ -329,7 +329,7 @@ namespace Game.Tests {
 
       init.startBreakingIndicator();
       init.invokeStart(MiningTools.MiningTool.Pickaxe);
-      Assert.Equal((true, 0f, 1, 1), (fill.gameObject.activeSelf, fill.fillAmount, start.n, fired(fx[0].onStart)));
+      Assert.Equal((true, 0f, 1, 1), (fill.gameObject.activeSelf, fill.fillAmount, start.n, starts[0].n));
       init.updatePercentage(new Percentage(0.4f));
       Assert.Equal(0.4f, fill.fillAmount);
       var b = block<Block>(dirt, 0, 0);
@@ -342,7 +342,7 @@ namespace Game.Tests {
       Assert.True(impact.n == 1 && particles.isPlaying);
       init.invokeCompletion(BlockActionIndicator.CompletionState.Completed);
       Host.steps(5);
-      Assert.Equal((1, 1, false, Vector3.one), (completed.n, fired(fx[0].onStop), fill.gameObject.activeSelf, b.spritesParent.localScale));
+      Assert.Equal((1, 1, false, Vector3.one), (completed.n, stops[0].n, fill.gameObject.activeSelf, b.spritesParent.localScale));
 
       init.startBreakingIndicator();
       init.invokeCompletion(BlockActionIndicator.CompletionState.Cancelled);

@@ -26,8 +26,6 @@ namespace Game.Tests {
   public class OtherPartsTests {
     public OtherPartsTests() => Scene.reset();
 
-    public class Counter : CodeEvent { public int n; public override void invoke() => n++; }
-
     static A arr<A, E>(string type, params E[] e) where A : new() => new A().set("_type", type).set("_array", e);
 
     static T swap<T>(string type) where T : SwapBase {
@@ -83,14 +81,14 @@ namespace Game.Tests {
 
     [Fact]
     public void J30_mini_game_parts_fire_events_toggle_and_place_buttons() {
-      Counter c(string n) => Scene.add<Counter>(n);
-      var (match, mismatch, holeIn, shapeDrag, shapeBack) = (c("m"), c("mm"), c("h"), c("d"), c("b"));
-      var card = Scene.add<MemoryCard>().set("_onMatch", new CodeEvent[] { match, match }).set("_onMismatch", new CodeEvent[] { mismatch });
+      var fired = new int[5];
+      CodeEvent c(int i) => Scene.ev(() => fired[i]++);
+      var card = Scene.add<MemoryCard>().set("_onMatch", new[] { c(0), c(0) }).set("_onMismatch", new[] { c(1) });
       card.onMatch(); card.onMismatch();
-      var hole = Scene.add<Hole>().set("_onShapeMatchedIntoSlot", new CodeEvent[] { holeIn });
-      var shape = Scene.add<Shape>().set("_onShapeDragStarted", new CodeEvent[] { shapeDrag }).set("_onShapeReturnedToStartPosition", new CodeEvent[] { shapeBack });
+      var hole = Scene.add<Hole>().set("_onShapeMatchedIntoSlot", new[] { c(2) });
+      var shape = Scene.add<Shape>().set("_onShapeDragStarted", new[] { c(3) }).set("_onShapeReturnedToStartPosition", new[] { c(4) });
       hole.onShapeMatchedIntoSlot(); hole.onShapeMismatchedIntoSlot(); shape.onShapeDragStarted(); shape.onShapeReturnedToStartPosition();
-      Assert.Equal(new[] { 2, 1, 1, 1, 1 }, new[] { match, mismatch, holeIn, shapeDrag, shapeBack }.Select(x => x.n));
+      Assert.Equal(new[] { 2, 1, 1, 1, 1 }, fired);
       hole.transform.position = new Vector3(3, 4, 0);
       var hs = new HoleAndShape(shape, hole);
       Assert.True(hs.isNear(new Vector3(3, 4.5f, 0), 1));

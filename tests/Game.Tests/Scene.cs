@@ -1,5 +1,7 @@
 // Test helpers: a fresh stand-in scene and objects with components (fields are set with the example's DemoScene.set/get).
+using Assets.modules.code_events.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using Xunit;
 
 // The stand-in's scene is static: tests run one at a time.
@@ -17,5 +19,12 @@ namespace Game.Tests {
 
     public static T prefab<T>(string name = null) where T : Component =>
       Host.prefab(name ?? typeof(T).Name).AddComponent<T>();
+
+    // An event of the game's general kind whose UnityEvent runs a.
+    public static CodeEvent ev(UnityAction a) {
+      var e = add<UnityEventCodeEvent>();
+      e.get<UnityEvent>("_event").AddListener(a);
+      return e;
+    }
   }
 }

@@ -1,4 +1,16 @@
-// Stand-in for Unity's UnityEngine.Events.UnityEvent: only held as a serialized field, never invoked by the code.
+// Stand-in for Unity's UnityEngine.Events: a UnityEvent runs its listeners in the order they were added.
+using System.Collections.Generic;
+
 namespace UnityEngine.Events {
-  public class UnityEvent { }
+  public delegate void UnityAction();
+
+  public class UnityEvent {
+    readonly List<UnityAction> listeners = new List<UnityAction>();
+
+    public void AddListener(UnityAction call) => listeners.Add(call);
+
+    public void Invoke() {
+      foreach (var call in listeners.ToArray()) call();
+    }
+  }
 }

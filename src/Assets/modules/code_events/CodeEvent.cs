@@ -1,11 +1,18 @@
 // The game's CodeEvent: an event a designer attaches to a component; invoke() on an array runs each in order.
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace Assets.modules.code_events.Events {
   public abstract class CodeEvent : MonoBehaviour {
     public static readonly CodeEvent[] empty = new CodeEvent[0];
 
     public abstract void invoke();
+  }
+
+  public class UnityEventCodeEvent : CodeEvent {
+    [SerializeField] UnityEvent _event = new UnityEvent();
+
+    public override void invoke() => _event.Invoke();
   }
 
   public static class CodeEventExts {
