@@ -214,10 +214,11 @@ namespace Game.Tests {
       }
       var tex = new Texture2D(20, 20);
       GreedyGameCoin.textures = ImmutableList.Create(tex);
-      var r = ad();
+      var (r, gone) = (ad(), ad());
+      UnityEngine.Object.Destroy(gone.gameObject); Host.step();
       Assert.Same(old, r.sprite);
       var play = new PlayScreen.Init(Scene.add<PlayScreen>());
-      Assert.Same(tex, r.sprite.texture);
+      Assert.Equal((tex, old), (r.sprite.texture, gone.sprite));
       Assert.Equal(old.bounds.size, r.sprite.bounds.size);
       GreedyGameCoin.textures = ImmutableList<Texture2D>.Empty;
       var none = ad();

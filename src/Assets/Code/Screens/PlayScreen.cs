@@ -23,7 +23,7 @@ namespace Assets.Code.Screens {
         current = this;
         var toRun = waiting.ToArray();
         waiting.Clear();
-        foreach (var act in toRun) act(this);
+        foreach (var act in toRun) if (!(act.Target is UnityEngine.Object o) || o) act(this);
       }
 
       public override GameObject gameObject => backing.gameObject;
