@@ -1,4 +1,3 @@
-// The game's level part of a world: the asset-swap tables (sprites, prefabs, terrain materials, sounds) by type.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,12 +45,12 @@ namespace Assets.Code {
       arrays.ToDictionary(a => a.type);
 
     public IDictionary<string, SpriteArray> assetSwapSprites =>
-      sprites ??= byType<SpriteArray, Sprite>(_assetSwapSprites);
+      sprites ?? (sprites = byType<SpriteArray, Sprite>(_assetSwapSprites));
     public IDictionary<string, PrefabAndScaleArray> assetSwapPrefabsWithScale =>
-      prefabs ??= byType<PrefabAndScaleArray, PrefabAndScale>(_assetSwapPrefabsWithScale);
+      prefabs ?? (prefabs = byType<PrefabAndScaleArray, PrefabAndScale>(_assetSwapPrefabsWithScale));
     public IDictionary<string, Ferr2DMatArray> assetSwapFerrMat =>
-      ferrMats ??= byType<Ferr2DMatArray, Ferr2DT_TerrainMaterial>(_assetSwapFerrMat);
+      ferrMats ?? (ferrMats = byType<Ferr2DMatArray, Ferr2DT_TerrainMaterial>(_assetSwapFerrMat));
     public IDictionary<string, SoundInfoArray> assetSwapSoundInfo =>
-      sounds ??= byType<SoundInfoArray, SoundInfo>(_assetSwapSoundInfo);
+      sounds ?? (sounds = byType<SoundInfoArray, SoundInfo>(_assetSwapSoundInfo));
   }
 }
