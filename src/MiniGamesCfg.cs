@@ -1,4 +1,3 @@
-// The game's mini games config: where the mini games button is shown.
 namespace Assets.Code.MiniGames {
   public class MiniGamesCfg {
     public enum MiniGamesButtonType {

@@ -1,4 +1,3 @@
-// The game's mini games screen (the prefab that MiniGamesData names).
 using Assets.Code.Screens;
 
 namespace Assets.Code.MiniGames {

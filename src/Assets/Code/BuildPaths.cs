@@ -1,4 +1,3 @@
-// The game's build paths: the folder of the generated resources (car parts, world car groups).
 using com.tinylabproductions.TLPLib.Filesystem;
 
 namespace Assets.Code {

@@ -1,4 +1,3 @@
-// The game's generated car list of a world, loaded from resources by WorldBinding.
 using com.tinylabproductions.TLPLib.Functional;
 using JetBrains.Annotations;
 using UnityEngine;

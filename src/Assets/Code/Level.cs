@@ -1,4 +1,3 @@
-// The game's level root: the level's world binding part, found by the objects that swap assets on Awake.
 using UnityEngine;
 
 namespace Assets.Code {

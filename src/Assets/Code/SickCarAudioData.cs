@@ -1,4 +1,3 @@
-// The game's world-level car trick ("sick") audio asset and its optional serialized reference.
 using System;
 using com.tinylabproductions.TLPLib.unity_serialization;
 using UnityEngine;

@@ -1,4 +1,3 @@
-// The game's handles of the Unity project settings: tag names and physics layers.
 namespace unity_setting_handles {
   public static class Tags {
     public const string Enemy = "Enemy";

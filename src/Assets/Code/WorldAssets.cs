@@ -1,4 +1,3 @@
-// The game's world assets: parameters common to all worlds, and the text style a world gives its buttons.
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Audio;

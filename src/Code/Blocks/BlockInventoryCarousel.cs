@@ -1,4 +1,3 @@
-// The game's inventory carousel: its slots side by side, one of them current; pages change by code, click or swipe and the slots slide into place.
 using System.Collections.Generic;
 using com.tinylabproductions.TLPLib.Components.Interfaces;
 using com.tinylabproductions.TLPLib.Components.Swiping;

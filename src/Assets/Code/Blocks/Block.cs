@@ -1,4 +1,3 @@
-// The game's block: a grid cell object of a block type; it holds its cell while enabled, and consumables extend invokeOnPlaced.
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
 using Code.Blocks.MinecraftUpgradables;

@@ -1,4 +1,3 @@
-// The game's block grid of a level: every enabled block holds its cell here while it is enabled.
 using System.Collections.Generic;
 using com.tinylabproductions.TLPLib.Components.Interfaces;
 using com.tinylabproductions.TLPLib.Data;

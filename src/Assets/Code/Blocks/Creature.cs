@@ -1,4 +1,3 @@
-// The game's creature: a spawned character; turrets aim at its body.
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// The game's outline UI effect around upgrade icons: holds its colour (no rendering).
 using UnityEngine;
 
 namespace Code.Blocks {

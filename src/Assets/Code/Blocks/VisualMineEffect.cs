@@ -1,4 +1,3 @@
-// The game's mining tool visual: the tool sprite, its start/stop events and the swing it makes while mining.
 using System;
 using AdvancedInspector;
 using Assets.modules.code_events.Events;

@@ -1,4 +1,3 @@
-// The game's base of every car: body, drive state, tilt handling and the fixed step that feeds updatePhysicsInner.
 using Assets.Code.level;
 using Assets.Code.Utils;
 using com.tinylabproductions.TLPLib.Functional;

@@ -1,4 +1,3 @@
-// The game's base of a car on two wheels: wheel contacts keep the car's last wheel collision time.
 using Assets.Code.Utils;
 using com.tinylabproductions.TLPLib.Extensions;
 using com.tinylabproductions.TLPLib.Functional;

@@ -1,4 +1,3 @@
-// The game's per-run car settings handed to BaseCar.init: the speed boost (1 = none).
 namespace Assets.Code.Utils {
   public struct CarInitData {
     public readonly float boost;

@@ -1,4 +1,3 @@
-// The game's config kinds: what a game-specific config offers, and the config common to all games.
 using Assets.Code.MiniGames;
 using com.tinylabproductions.TLPLib.Functional;
 

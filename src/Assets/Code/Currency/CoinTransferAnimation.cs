@@ -1,4 +1,3 @@
-// The game's coin transfer animation: pooled coins fly from a parent to a target, each plays a sound on arrival.
 using System;
 using System.Collections;
 using Assets.Code.Utils;

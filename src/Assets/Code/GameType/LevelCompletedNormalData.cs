@@ -1,4 +1,3 @@
-// The game's result of a finished level in the normal game type.
 namespace Assets.Code.GameType {
   public class LevelCompletedCommonData {
     public readonly bool levelWon;

@@ -1,4 +1,3 @@
-// The game's coins: saved coins kept in player prefs, and the coins the view shows (which may lag behind).
 using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.Reactive;
 

@@ -1,4 +1,3 @@
-// The game's world model: which levels of a world can be played, with the progress kept in player prefs.
 using com.tinylabproductions.TLPLib.Data;
 using UnityEngine;
 

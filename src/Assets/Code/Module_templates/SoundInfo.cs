@@ -1,4 +1,3 @@
-// The game's sound description: a clip and its volume, played as a one-shot sound.
 using System;
 using JetBrains.Annotations;
 using UnityEngine;

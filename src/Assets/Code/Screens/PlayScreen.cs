@@ -1,4 +1,3 @@
-// The game's play screen: tells the objects waiting for it (e.g. native ads) when it has been initialised.
 using System;
 using System.Collections.Generic;
 using Assets.Code.Screens.enums;

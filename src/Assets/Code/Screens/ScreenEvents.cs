@@ -1,4 +1,3 @@
-// The game's screen events: what a screen pushes to the screen controller's event stream.
 using Assets.Code.Screens.enums;
 using Assets.modules.screen_controller;
 using com.tinylabproductions.TLPLib.Concurrent;

@@ -1,4 +1,3 @@
-// The game's screen base types: the screen MonoBehaviour, the default screen logic and the screen kinds.
 using System;
 using Assets.Code.Screens.enums;
 using Assets.modules.screen_controller;

@@ -1,4 +1,3 @@
-// The game's screen identifiers.
 namespace Assets.Code.Screens.enums {
   public enum ScreensEnum { Start, LevelSelect, Play, LevelFinished, BuyCoins, NoAds }
 }

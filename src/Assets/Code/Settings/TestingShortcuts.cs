@@ -1,4 +1,3 @@
-// The game's testing shortcuts switch (e.g. R restarts a finished level when on).
 namespace Assets.Code.Settings {
   public static class TestingShortcuts {
     public static bool enabled;

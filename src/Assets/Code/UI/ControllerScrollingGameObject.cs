@@ -1,4 +1,3 @@
-// The game's drag scrolling: while enabled, dragging with the mouse moves the content (or the scroll rect's) vertically.
 using System;
 using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.dispose;

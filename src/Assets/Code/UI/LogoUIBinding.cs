@@ -1,4 +1,3 @@
-// The game's logo on the start screen, with the offset it gives the play button.
 using UnityEngine;
 
 namespace Assets.Code.UI {

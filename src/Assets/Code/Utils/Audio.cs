@@ -1,4 +1,3 @@
-// The game's sound effect: a clip with its volume, played at the camera.
 using System;
 using UnityEngine;
 

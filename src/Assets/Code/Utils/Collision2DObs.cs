@@ -1,4 +1,3 @@
-// The game's collision observer: turns the collision messages of its GameObject into a stream.
 using com.tinylabproductions.TLPLib.Reactive;
 using UnityEngine;
 

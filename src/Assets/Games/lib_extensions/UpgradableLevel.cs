@@ -1,4 +1,3 @@
-// The game's current level of an upgrade model: index (0 = initial), its data and the next level's price if any.
 using com.tinylabproductions.TLPLib.Functional;
 
 namespace Code.Blocks {

@@ -1,4 +1,3 @@
-// The game's CodeEvent: an event a designer attaches to a component; invoke() on an array runs each in order.
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,4 +1,3 @@
-// The game's screen controller interfaces: a named screen and the lifecycle that the screen controller drives.
 using System.Text.RegularExpressions;
 using UnityEngine;
 

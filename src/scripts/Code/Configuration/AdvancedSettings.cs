@@ -1,4 +1,3 @@
-// The game's advanced mode settings, parsed from the config: fuel amount, wait per refuelled unit, free refills.
 using com.tinylabproductions.TLPLib.Configuration;
 using com.tinylabproductions.TLPLib.Data;
 

@@ -1,4 +1,3 @@
-// The game's sound players over an AudioSource: one-shot effects and looping sounds that can follow a target and fade out.
 using System.Collections;
 using JetBrains.Annotations;
 using UnityEngine;

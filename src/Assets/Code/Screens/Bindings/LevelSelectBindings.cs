@@ -1,4 +1,3 @@
-// The game's level select panels: the level info panel (level and its achievements) and the gas refill panel.
 using Assets.Code.Models;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -1,4 +1,3 @@
-// The game's toggle binding: a clickable header or border with an enabled and a disabled look.
 using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Functional;
 using com.tinylabproductions.TLPLib.Reactive;

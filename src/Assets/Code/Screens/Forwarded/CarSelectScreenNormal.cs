@@ -1,4 +1,3 @@
-// The game's car select screen (the prefab a world names).
 namespace Assets.Code.Screens.Forwarded {
   public class CarSelectScreenNormal : ScreenBehaviour { }
 }

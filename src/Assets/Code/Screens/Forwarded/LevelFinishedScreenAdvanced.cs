@@ -1,4 +1,3 @@
-// The game's level finished screen (the concrete one of LevelFinishedScreenNormal): shows its buttons on enter.
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
 using Assets.Code.Configuration.ConfigClasses;

@@ -1,4 +1,3 @@
-// The game's level select panel: one button per level of its world; a click gives that level's id.
 using Assets.Code.Models;
 using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Reactive;

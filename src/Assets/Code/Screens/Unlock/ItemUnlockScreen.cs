@@ -1,4 +1,3 @@
-// The game's item unlock screen: offers an item (e.g. no ads) with an unlock and a close button.
 using Assets.Code.Screens.enums;
 using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Functional;

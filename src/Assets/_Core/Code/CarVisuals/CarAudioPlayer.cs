@@ -1,4 +1,3 @@
-// The game's car audio: the looping clip the car's animations choose; no clip silences it.
 using JetBrains.Annotations;
 using UnityEngine;
 

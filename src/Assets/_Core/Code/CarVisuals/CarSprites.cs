@@ -1,4 +1,3 @@
-// The game's car sprite settings: how animation speed is taken from the car and clamped.
 namespace Assets.Code.Cars.assets {
   public static class CarSprites {
     public enum AnimatorSpeedType : byte { LeftWheelRotation, BodyVelocityX }

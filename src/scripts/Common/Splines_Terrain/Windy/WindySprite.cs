@@ -1,4 +1,3 @@
-// The game's windy sprite: shows its sprite as a mesh with wind vertex colours, drawn with the windy material.
 using UnityEngine;
 
 namespace Assets.Code {

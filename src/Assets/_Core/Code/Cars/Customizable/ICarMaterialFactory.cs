@@ -1,4 +1,3 @@
-// The game's source of car materials: one material per colour, and the material the Spine parts share.
 using UnityEngine;
 
 namespace Assets.Code.Cars.Customizable {

@@ -1,4 +1,3 @@
-// The game's Spine two-colour tinting: the renderer's two-colour mode and a slot's multiply (light) and overlay (dark) colours.
 using Spine;
 using Spine.Unity;
 using UnityEngine;

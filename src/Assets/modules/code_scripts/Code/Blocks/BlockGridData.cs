@@ -1,4 +1,3 @@
-// The game's block grid data: world <-> grid cell conversion for a block size, and which block holds each cell.
 using System.Collections.Generic;
 using com.tinylabproductions.TLPLib.Data;
 using com.tinylabproductions.TLPLib.Functional;

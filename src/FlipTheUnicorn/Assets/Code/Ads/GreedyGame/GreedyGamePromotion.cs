@@ -1,4 +1,3 @@
-// The game's GreedyGame promotion: the branded logo shown on the start screen, and the sprite texture swap.
 using JetBrains.Annotations;
 using Assets.Code.UI;
 using UnityEngine;

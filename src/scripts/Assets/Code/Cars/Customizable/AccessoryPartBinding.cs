@@ -1,4 +1,3 @@
-// The game's removable car part (accessory); a character part is one kind of it.
 using com.tinylabproductions.TLPLib.Functional;
 using JetBrains.Annotations;
 using UnityEngine;

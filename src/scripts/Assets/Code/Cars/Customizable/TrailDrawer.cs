@@ -1,4 +1,3 @@
-// The game's trail: the recent positions of its object drawn on a LineRenderer; a forced world speed drifts them (UI preview).
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using UnityEngine;
