@@ -1,5 +1,4 @@
-// Stand-in for TLPGame's analytics (TLPAnalytics): the reported events are kept in a list, nothing is sent.
-using System.Collections.Generic;
+// Stand-in for TLPGame's analytics (TLPAnalytics): reported events go nowhere.
 
 namespace com.tinylabproductions.TLPGame.Analytics {
   public interface IAnalyticsEvent { }
@@ -7,8 +6,6 @@ namespace com.tinylabproductions.TLPGame.Analytics {
   public sealed record AE_LinkClicked(string url) : IAnalyticsEvent;
 
   public sealed class TLPAnalytics {
-    readonly List<IAnalyticsEvent> _reported = new List<IAnalyticsEvent>();
-
-    public void report(IAnalyticsEvent evt) => _reported.Add(evt);
+    public void report(IAnalyticsEvent evt) { }
   }
 }

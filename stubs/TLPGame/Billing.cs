@@ -105,7 +105,6 @@ namespace com.tinylabproductions.TLPGame.tlpiab {
     readonly List<string> approved = new List<string>();
     public Future<Option<ITLPSupportedIAB>> billingSupported { get; }
     public StoreInfo store { get; }
-    public int storeViewsTracked { get; private set; }
 
     public TLPIAB(StoreKind storeKind = StoreKind.GooglePlay) {
       store = new StoreInfo(storeKind);
@@ -115,7 +114,7 @@ namespace com.tinylabproductions.TLPGame.tlpiab {
     public IAPState getState(IAPDefinition iap) =>
       new IAPState(Future.successful(new StorePrice(iap.price(store.storeKind))));
 
-    public void trackStoreView() => storeViewsTracked++;
+    public void trackStoreView() { }
 
     public Future<PurchaseResult> purchase(IAPDefinition iap) =>
       Future.successful(approved.Remove(iap.uniqueId) ? PurchaseResult.Paid : PurchaseResult.Unpaid);

@@ -29,7 +29,6 @@ namespace DG.Tweening {
     public int loops = 1;
     public bool isRelative, autoPlay = true;
     public Vector3 endValueV3;
-    public float endValueFloat;
 
     Tween _tween;
     public Tween tween => _tween ??= create();
@@ -56,18 +55,9 @@ namespace DG.Tweening {
           tw = Tweener.to(t, () => t.localEulerAngles, v => t.localEulerAngles = v, endValueV3, duration,
             Vector3.LerpUnclamped, isRelative, (a, b) => a + b);
           break;
-        case AnimationType.Scale:
+        default: // Scale
           tw = Tweener.to(t, () => t.localScale, v => t.localScale = v, endValueV3, duration, Vector3.LerpUnclamped,
             isRelative, (a, b) => a + b);
-          break;
-        default:
-          var g = GetComponent<Graphic>();
-          if (g) tw = g.DOFade(endValueFloat, duration);
-          else {
-            var sr = GetComponent<SpriteRenderer>();
-            tw = Tweener.to(sr, () => sr.color.a, a => { var c = sr.color; c.a = a; sr.color = c; }, endValueFloat,
-              duration, Mathf.LerpUnclamped);
-          }
           break;
       }
       tw.pause();

@@ -1,7 +1,5 @@
 // Stand-in for Unity's 2D physics: Rigidbody2D integrated in the fixed step, joint motors, colliders that hold values; no collision solver.
 namespace UnityEngine {
-  public enum ForceMode2D { Force, Impulse }
-
   public static class Physics2D {
     public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
     public static bool queriesHitTriggers { get; set; } = true;
@@ -20,12 +18,8 @@ namespace UnityEngine {
     float torque;
     public Vector2 velocity { get; set; }
     public float angularVelocity { get; set; }
-    public float mass { get; } = 1f;
-    public float gravityScale { get; } = 1f;
     const float angularDrag = 0.05f;
     public bool freezeRotation { get; set; }
-    public bool simulated { get; } = true;
-    internal float inertia => mass;
 
     public Vector2 position {
       get => transform.position;
@@ -36,19 +30,15 @@ namespace UnityEngine {
       set => transform.rotation = Quaternion.Euler(0, 0, value);
     }
 
-    public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) {
-      if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f;
-    }
-    public void AddRelativeForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) => AddForce(transform.rotation * f, mode);
-    public void AddTorque(float t, ForceMode2D mode = ForceMode2D.Force) {
-      if (mode == ForceMode2D.Impulse) angularVelocity += t / inertia * Mathf.Rad2Deg; else torque += t;
-    }
+    public void AddForce(Vector2 f) => force += f;
+    public void AddRelativeForce(Vector2 f) => AddForce(transform.rotation * f);
+    public void AddTorque(float t) => torque += t;
 
     internal override void attached() => Loop.physics.Add(this);
     internal override void fixedStep(float dt) {
-      if (!simulated || !go.activeInHierarchy) return;
-      velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
-      angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
+      if (!go.activeInHierarchy) return;
+      velocity += (Physics2D.gravity + force) * dt;
+      angularVelocity += torque * Mathf.Rad2Deg * dt;
       angularVelocity *= 1f / (1f + angularDrag * dt);
       if (freezeRotation) angularVelocity = 0;
       force = Vector2.zero;
@@ -81,7 +71,7 @@ namespace UnityEngine {
     }
     internal void drive(bool useMotor, JointMotor2D motor, float dt) {
       if (!useMotor || !isActiveAndEnabled || !connectedBody) return;
-      var max = motor.maxMotorTorque / connectedBody.inertia * Mathf.Rad2Deg * dt;
+      var max = motor.maxMotorTorque * Mathf.Rad2Deg * dt;
       connectedBody.angularVelocity += Mathf.Clamp(motor.motorSpeed - relativeSpeed(), -max, max);
     }
   }

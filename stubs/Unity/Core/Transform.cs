@@ -73,6 +73,6 @@ namespace UnityEngine {
   }
 
   public sealed class RectTransform : Transform {
-    public Vector2 sizeDelta { get; } = new Vector2(100, 100);
+    public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
   }
 }

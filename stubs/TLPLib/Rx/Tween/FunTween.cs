@@ -263,42 +263,9 @@ namespace com.tinylabproductions.TLPLib.Tween.fun_tween.serialization.eases {
 }
 
 namespace com.tinylabproductions.TLPLib.Tween.fun_tween.serialization.manager {
-  using eases;
-
+  // Its timeline is empty: nothing in the project fills one.
   public class FunTweenManager : MonoBehaviour {
-    public enum Property : byte { LocalPosition, LocalScale }
-
-    [Serializable]
-    public class Element {
-      public float startAt;
-      public Transform target;
-      public Property property;
-      public Vector3 from, to;
-      public float duration = 1;
-      public SerializedEase ease = new SerializedEase(SimpleSerializedEase.Linear);
-
-      public TweenTimelineElement toElement() {
-        var tween = TweenOps.vector3.tween(from, to, false, ease.ease, duration);
-        switch (property) {
-          case Property.LocalPosition: return Tweener.a(tween, target, (v, t, _) => t.localPosition = v);
-          case Property.LocalScale: return Tweener.a(tween, target, (v, t, _) => t.localScale = v);
-          default: return Tweener.a(tween, target, (v, t, _) => t.localEulerAngles = v);
-        }
-      }
-    }
-
-    public Element[] elements = new Element[0];
     TweenManager _manager;
-
-    public TweenManager manager {
-      get {
-        if (_manager == null) {
-          var b = TweenTimeline.Builder.create();
-          foreach (var e in elements) b.insert(e.startAt, e.toElement());
-          _manager = b.build().managed();
-        }
-        return _manager;
-      }
-    }
+    public TweenManager manager => _manager ??= TweenTimeline.builder().build().managed();
   }
 }
