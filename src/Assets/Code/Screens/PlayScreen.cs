@@ -1,4 +1,3 @@
-// The game's play screen: tells the objects waiting for it (e.g. native ads) when it has been initialised.
 using System;
 using System.Collections.Generic;
 using Assets.Code.Screens.enums;
@@ -23,7 +22,7 @@ namespace Assets.Code.Screens {
         current = this;
         var toRun = waiting.ToArray();
         waiting.Clear();
-        foreach (var act in toRun) act(this);
+        foreach (var act in toRun) if (!(act.Target is UnityEngine.Object o) || o) act(this);
       }
 
       public override GameObject gameObject => backing.gameObject;
