@@ -17,7 +17,9 @@ using Assets.Code.Cars.Customizable;
 using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Data;
 using Assets.modules.puzzle;
+using Assets.modules.code_events.Events;
 using DG.Tweening;
+using UnityEngine.Events;
 using Code.Blocks;
 using com.tinylabproductions.TLPGame.Purchases;
 using UnityEngine;
@@ -59,6 +61,19 @@ public static class DemoScene {
   static object add(Type t, GameObject g, int depth = 0) => wire(g.GetComponent(t) ?? g.AddComponent(t), g.transform, depth);
   static T add<T>(string n, Transform parent) where T : Component => (T) add(typeof(T), obj(n, parent));
   static T wired<T>(this T c) where T : Component => (T) wire(c, c.transform);
+
+  static AudioSource sound(string n, Transform parent) {
+    var source = add<AudioSource>(n, parent);
+    source.clip = AudioClip.Create(n, 3 * 44100, 1, 44100, false);
+    return source;
+  }
+
+  // A designer's event: a UnityEvent wired in the inspector to a method of another object.
+  static CodeEvent[] on(Transform at, UnityAction action) {
+    var e = obj("event", at).AddComponent<UnityEventCodeEvent>();
+    e.get<UnityEvent>("_event").AddListener(action);
+    return new CodeEvent[] { e };
+  }
 
   // An upgradable asset: initial data and three priced levels, each with its art and its level's multipliers.
   static ScriptableObject upgradable(Type u, string title) {
@@ -104,6 +119,7 @@ public static class DemoScene {
     var bound = Array.CreateInstance(vfx.get<Array>("_blockBindingParameters").GetType().GetElementType(), 2);
     for (var i = 0; i < 2; i++) bound.SetValue(Activator.CreateInstance(bound.GetType().GetElementType(), true).set("_blockType", i == 0 ? dirt : stone), i);
     vfx.set("_blockBindingParameters", bound);
+    indicator.set("onActionCompleted", on(indicator.transform, sound("minedSound", scene).Play));
 
     var dialog = (BuyCoinsDialogBinding) add(typeof(BuyCoinsDialogBinding), Host.prefab("buyCoinsDialog"));
     dialog.set("_buyCoinsButtons", new List<BuyCoinsButton> { add<BuyCoinsButton>("coins100", dialog.transform), add<BuyCoinsButton>("coins550", dialog.transform) });
@@ -145,7 +161,8 @@ public static class DemoScene {
 
     // The level's items: the level is won when every one of them is gone.
     var items = Host.prefab("levelItems").AddComponent<ItemsToCollect>();
-    items.set("_list", new[] { obj("star", items.transform), obj("coin", items.transform) });
+    items.set("_list", new[] { obj("star", items.transform), obj("coin", items.transform) })
+      .set("_onComplete", on(items.transform, sound("fanfare", scene).Play));
 
     var start = obj("startScreen", scene).AddComponent<StartScreen>()
       .set("promoGamePlaces", new List<Transform> { obj("promo 1", scene).transform, obj("promo 2", scene).transform }).wired();

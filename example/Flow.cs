@@ -52,7 +52,7 @@ class Flow {
   void collectItems() {
     foreach (Transform item in game.levelItems.transform) UnityEngine.Object.Destroy(item.gameObject);
     Host.steps(60);
-    say($"the level's items collected: won {screen<LevelFinishedScreenAdvanced>().get<GameObject>("wonGO").activeSelf}, buttons [{shown(screen<LevelFinishedScreenAdvanced>())}]");
+    say($"the level's items collected: their onComplete event played the fanfare {Program.sound(game, "fanfare").isPlaying}, won {screen<LevelFinishedScreenAdvanced>().get<GameObject>("wonGO").activeSelf}, buttons [{shown(screen<LevelFinishedScreenAdvanced>())}]");
   }
 
   void lose() {

@@ -23,6 +23,9 @@ static class Program {
 
   static string cell(int x, int y) => game.get<BlockGridManager>("grid").getBlock(new Point2D(x, y)).fold("empty", b => b.blockType.name);
 
+  internal static AudioSource sound(GameInit game, string name) =>
+    game.transform.parent.GetComponentsInChildren<AudioSource>().First(a => a.name == name);
+
   internal static void click(object o, string forwarder) => o.get<UIClickForwarder>(forwarder).OnPointerClick(new PointerEventData());
 
   // A finger on the game camera (orthographic, size 5, at the origin, 1920x1080 screen) over a world point, held
@@ -50,7 +53,8 @@ static class Program {
     touch(1, 0, 10);
     Console.WriteLine($"touch (1,0) released after 10 frames: mining cancelled, cell (1,0) {cell(1, 0)}, inventory {inventory()}");
     var frames = touch(1, 0, 200);
-    Console.WriteLine($"touch (1,0) held: dirt mined with the shovel in {frames} frames, cell (1,0) {cell(1, 0)}, inventory {inventory()}");
+    Console.WriteLine($"touch (1,0) held: dirt mined with the shovel in {frames} frames, cell (1,0) {cell(1, 0)}, inventory {inventory()}, " +
+      $"the indicator's completed event played the mined sound {Program.sound(game, "minedSound").isPlaying}");
     var indicator = game.get<BlockActionIndicator>("actionIndicator").transform;
     frames = touch(1, -1, 200);
     Console.WriteLine($"touch (1,-1) held: stone mined with the pickaxe in {frames} frames, indicator at ({indicator.position.x}, {indicator.position.y}), cell (1,-1) {cell(1, -1)}, inventory {inventory()}");

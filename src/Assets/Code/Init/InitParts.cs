@@ -1,4 +1,3 @@
-// The game's init parts used by the screens: how a buy coins dialog is created, and a coins purchase request.
 using System;
 using Assets.Code.Currency;
 using Assets.Code.Screens.enums;
