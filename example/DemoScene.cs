@@ -16,6 +16,7 @@ using Assets.Code.CarVisuals;
 using Assets.Code.Cars.Customizable;
 using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.unity_serialization;
 using Assets.modules.puzzle;
 using Assets.modules.code_events.Events;
 using DG.Tweening;
@@ -123,6 +124,9 @@ public static class DemoScene {
 
     var dialog = (BuyCoinsDialogBinding) add(typeof(BuyCoinsDialogBinding), Host.prefab("buyCoinsDialog"));
     dialog.set("_buyCoinsButtons", new List<BuyCoinsButton> { add<BuyCoinsButton>("coins100", dialog.transform), add<BuyCoinsButton>("coins550", dialog.transform) });
+    dialog.set("closeButton", some<UnityOptionUIClickForwarder>(add<UIClickForwarder>("close", dialog.transform)));
+    dialog.get<object>("freeCoinsOpt").set("_isSome", true).set("_value", new BuyCoinsDialogBinding.FreeCoinsBinding(
+      add<UIClickForwarder>("freeCoins", dialog.transform), obj("freeCoinsBox", dialog.transform), 50));
 
     // The world's car: a prefab with two motor wheels and one part whose animation follows the left wheel.
     var car = Host.prefab("car");

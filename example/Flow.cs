@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Code;
 using Assets.Code.CarVisuals;
 using Assets.Code.Currency;
+using Assets.Code.Screens.Coins;
 using Assets.Code.Init;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
@@ -14,19 +15,19 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-class Flow {
+public class Flow {
   readonly GameInit game;
 
   public Flow(GameInit game) { this.game = game; }
 
-  static void click(GameObject g) => g.GetComponent<UIClickForwarder>().OnPointerClick(new PointerEventData());
+  public static void click(GameObject g) => g.GetComponent<UIClickForwarder>().OnPointerClick(new PointerEventData());
   static string shown(Component c) => string.Join(" ", c.GetComponentsInChildren<UIClickForwarder>().Where(b => b.gameObject.activeSelf).Select(b => b.name));
-  T screen<T>() where T : Component => game.transform.parent.GetComponentInChildren<T>(true);
+  public T screen<T>() where T : Component => game.transform.parent.GetComponentInChildren<T>(true);
 
   void say(string what) =>
     Console.WriteLine($"{what}: screen {game.screens.current.fold("none", s => s.screenType.ToString())}, fuel {game.fuel.currentFuel.value}");
 
-  void playLevel(int number) {
+  public void playLevel(int number) {
     var select = screen<LevelSelectScreenAdvanced>();
     click(select.get<LevelSelectPanelBase>("levelSelectPanel").get<UIClickForwarder[]>("_levelButtons")[number - 1].gameObject);
     var info = select.get<LevelInfoPanelBinding>("levelInfoPanel");
@@ -35,7 +36,7 @@ class Flow {
     click(info.playButton);
   }
 
-  void drive(int frames) {
+  public void drive(int frames) {
     var car = game.car;
     var animation = car.GetComponentInChildren<CarAnimationWithSkeletonAnimation>();
     Host.setKey(KeyCode.RightArrow, true);
@@ -49,13 +50,13 @@ class Flow {
     Console.WriteLine($"  released 30 frames: car at x {car.body.position.x:F2}, speed {car.body.velocity.x:F2}, wheel animation speed {animation.skeletonAnimation.timeScale:F2}");
   }
 
-  void collectItems() {
+  public void collectItems() {
     foreach (Transform item in game.levelItems.transform) UnityEngine.Object.Destroy(item.gameObject);
     Host.steps(60);
     say($"the level's items collected: their onComplete event played the fanfare {Program.sound(game, "fanfare").isPlaying}, won {screen<LevelFinishedScreenAdvanced>().get<GameObject>("wonGO").activeSelf}, buttons [{shown(screen<LevelFinishedScreenAdvanced>())}]");
   }
 
-  void lose() {
+  public void lose() {
     var car = game.car;
     car.transform.rotation = Quaternion.Euler(0, 0, 180);
     var frames = 0;
@@ -68,7 +69,7 @@ class Flow {
     say($"car flipped over on its roof for {frames * 0.02f:F1} s: lost, won {screen<LevelFinishedScreenAdvanced>().get<GameObject>("wonGO").activeSelf}, buttons [{shown(screen<LevelFinishedScreenAdvanced>())}]");
   }
 
-  void press(string button) {
+  public void press(string button) {
     click(screen<LevelFinishedScreenAdvanced>().get<UIClickForwarder>(button).gameObject);
     Host.step();
   }
@@ -111,6 +112,13 @@ class Flow {
     say("close");
     click(screen<GameCoinsView>().get<UIClickForwarder>("buyCoins").gameObject);
     say("coins view's buy pressed");
+    var dialog = screen<BuyCoinsScreen>().GetComponentInChildren<BuyCoinsDialogBinding>();
+    var buttons = dialog.GetComponentsInChildren<BuyCoinsButton>();
+    Console.WriteLine($"  buy-coins screen: {string.Join(", ", buttons.Select(b => $"{b.amount.text} coins for {b.price.text}"))}, " +
+      $"free coins offered {dialog.get<object>("freeCoinsOpt").get<BuyCoinsDialogBinding.FreeCoinsBinding>("_value").freeCoinsContainer.activeSelf} (the ads stand-in has no rewarded ad)");
+    click(buttons[1].button.gameObject);
+    Host.steps(5);
+    say($"  {buttons[1].amount.text} coins pressed, billing answers unpaid: coins {game.coins.savedCoins}");
     var back = screen<BackButton>();
     back.button.OnPointerDown(new PointerEventData());
     back.button.OnPointerUp(new PointerEventData());

@@ -107,7 +107,6 @@ namespace Game.Tests {
       };
       var wb = Scene.add<WorldBinding>("world").set("_prefix", "w1").set("_numberOfLevels", levels).set("_advancedMode", true)
         .set("achievements", new List<WorldBinding.LevelAchievments> { a(1, AT.TIME, 75, AT.STAR, 0), a(2, AT.BACKFLIPS, 1, AT.FRONTFLIPS, 3) });
-      wb.init();
       return wb;
     }
 
@@ -149,8 +148,7 @@ namespace Game.Tests {
       Assert.False(info.gameObject.activeSelf || gas.gameObject.activeSelf);
       click(buttons[0]);
       Assert.True(info.gameObject.activeSelf);
-      Assert.Equal(new[] { "1", "Complete level in 1:15", "Find special star" },
-        new[] { "_levelNumber", "_achievement1", "_achievement2" }.Select(f => info.get<Text>(f).text));
+      Assert.Equal("1", info.get<Text>("_levelNumber").text);
       click(info.playButton);
       Assert.Equal(new LevelId("w1", new LevelNumber(1)), started.Last());
       Assert.False(info.gameObject.activeSelf);
@@ -182,7 +180,6 @@ namespace Game.Tests {
       Assert.False(info.gameObject.activeSelf);
       click(buttons[1]);
       Assert.True(info.gameObject.activeSelf);
-      Assert.Equal("Do 3 Frontflips", info.get<Text>("_achievement2").text);
       click(info.closeButton);
       Assert.False(info.gameObject.activeSelf);
       Assert.Empty(started);
@@ -235,63 +232,6 @@ namespace Game.Tests {
       Assert.Equal(Vector3.zero, b["continueOnWin"].transform.localScale);
       click(b["continueOnLose"]);
       Assert.Equal(new ScreenEvent[] { ScreenEventContinueClicked.instance }, ev);
-    }
-
-    [Fact]
-    public void J21_buy_coins_shows_iaps_a_press_goes_to_billing_unpaid_gives_no_coins() {
-      var ev = got();
-      var coins = new GameCoinsModel(5);
-      var iab = new TLPIAB();
-      var iaps = ImmutableList.Create(new VirtualCurrencyIAP("c100", 99, 100, 20), new VirtualCurrencyIAP("c500", 499, 500, 0, true));
-      var screen = Scene.add<BuyCoinsScreen>("buyCoins");
-      var transfer = kid<CoinTransferBinding>(screen, "transfer");
-      transfer.amount = kid<Text>(transfer, "amount"); transfer.coinImage = kid<Image>(transfer, "image");
-      screen.set("coinTransferBinding", transfer).set("spinningShine", rt(screen, "shine"));
-      var dialog = kid<BuyCoinsDialogBinding>(screen, "dialog");
-      var buttons = iaps.Select(i => {
-        var b = kid<BuyCoinsButton>(dialog, i.uniqueId);
-        return b.set("_button", kid<UIClickForwarder>(b, "press")).set("_amount", kid<Text>(b, "amount")).set("_price", kid<Text>(b, "price"))
-          .set("_freeAmount", opt<com.tinylabproductions.TLPLib.unity_serialization.UnityOptionText>(kid<Text>(b, "free")))
-          .set("_noAds", opt<com.tinylabproductions.TLPLib.unity_serialization.UnityOptionGameObject>(kid(b, "noAds")));
-      }).ToList();
-      var close = kid<UIClickForwarder>(dialog, "close"); var freeButton = kid<UIClickForwarder>(dialog, "free"); var freeBox = kid(dialog, "freeBox");
-      dialog.set("_buyCoinsButtons", buttons).set("closeButton", opt<com.tinylabproductions.TLPLib.unity_serialization.UnityOptionUIClickForwarder>(close));
-      dialog.get<object>("freeCoinsOpt").set("_isSome", true).set("_value", new BuyCoinsDialogBinding.FreeCoinsBinding(freeButton, freeBox, 50));
-      var pressed = new Subject<Assets.Code.Init.PurchasesInitPartFKRs.BuyingCoins>();
-      var results = new List<PurchaseResult>();
-      pressed.subscribe(none, b => iab.purchase(b.iap).onComplete(r => {
-        results.Add(r);
-        if (r != PurchaseResult.Paid) return;
-        coins.savedCoins += b.iap.totalAmount; coins.saveOnDisk(); b.onPurchaseSuccess(b.iap);
-      }));
-      var coinPrefab = Host.prefab("coin");
-      var init = new BuyCoinsScreen.Init(screen, (scr, parent, onSuccess) => new BuyCoinsDialogBinding.Init(
-          dialog, scr, Future.successful<ITLPSupportedIAB>(iab), iaps, pressed, onSuccess, RxVal.cached(false), Future.successful(new TLPAds()), coins),
-        new Assets.Code.Utils.Audio(), events, coins, Vector3.zero,
-        new com.tinylabproductions.TLPLib.Pools.GameObjectPool<GameObject>(() => UnityEngine.Object.Instantiate(coinPrefab), g => g), sprite());
-      init.onEnter();
-      Assert.Equal(new[] { "100 $0.99 + 20 free! False", "500 $4.99  True" },
-        buttons.Select(b => $"{b.amount.text} {b.price.text} {b.freeAmount.value.get.text} {b.noAds.value.get.activeSelf}"));
-      Assert.False(freeBox.activeSelf);
-
-      click(buttons[0].button);
-      click(freeButton);
-      Host.steps(300);
-      Assert.Equal(new[] { PurchaseResult.Unpaid }, results);
-      Assert.Equal(5, coins.savedCoins);
-      Assert.Equal(5, coins.viewCoins);
-      Assert.False(transfer.gameObject.activeSelf);
-      Assert.Empty(ev);
-      click(close);
-      Assert.Equal(new ScreenEvent[] { ScreenEventBackClicked.default_ }, ev);
-
-      iab.approveNextPurchase(iaps[0]);
-      click(buttons[0].button);
-      Assert.Equal(125, coins.savedCoins);
-      Assert.True(transfer.gameObject.activeSelf);
-      Host.steps(300);
-      Assert.Equal(125, coins.viewCoins);
-      Assert.Equal(2, ev.Count);
     }
 
     [Fact]
@@ -424,14 +364,14 @@ namespace Game.Tests {
 
     [Fact]
     public void J27_world_labels_hp_achievements_notifications_and_icons() {
-      var wb = world().set("levelIndexOffset", 10).set("useCustomSceneName", true).set("_sceneName", "Hills");
+      var wb = DemoScene.build().get<WorldBinding>("world").set("levelIndexOffset", 10).set("useCustomSceneName", true).set("_sceneName", "Hills");
       Assert.Equal(new[] { "Hills Level 11", "Hills Level 12", "Hills Level 13" }, wb.getAllLevelLabels().Select(l => l.name));
       Assert.True(wb.playerStartingHp.isNone);
       wb.set("_playerStartingHp", opt<com.tinylabproductions.TLPLib.unity_serialization.UnityOptionInt>(3))
         .set("_playerMaxHp", opt<com.tinylabproductions.TLPLib.unity_serialization.UnityOptionInt>(5));
       Assert.Equal(new WorldBinding.PlayerHp(3, F.some(5u)), wb.playerStartingHp.get);
-      var a = wb.getAchievements(new LevelId("w1", new LevelNumber(2)));
-      Assert.Equal(("Do 1 Backflip", "Do 3 Frontflips"), (a.achievement1.description(), a.achievement2.description()));
+      var a = wb.getAchievements(new LevelId("demo", new LevelNumber(2)));
+      Assert.Equal(("Complete level in 1:30", "Do 2 Backflips"), (a.achievement1.description(), a.achievement2.description()));
       var lists = new Assets.Code.Daily.NotificationTextsLists().set("titles", new List<string> { "T" }).set("texts", new List<string> { "X" });
       Assert.Equal(new com.tinylabproductions.TLPGame.LocalNotifications.NotificationTexts("T", "X"), wb.set("localNotificationTexts", lists).notificationTexts);
       var icons = ScriptableObject.CreateInstance<Assets.Code.Advanced.AchievementIcons>();

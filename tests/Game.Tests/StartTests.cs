@@ -1,12 +1,21 @@
 // J5 through the bootstrap of the example's scene: a finger on the grid mines a block or places the selected one.
 using System.Linq;
 using Assets.Code.Currency;
+using Assets.Code.CarVisuals;
+using Assets.Code.Models;
+using Assets.Code.Screens;
+using Assets.Code.Screens.Coins;
+using Assets.Code.Screens.enums;
+using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.Bindings;
 using Code.Blocks;
 using com.tinylabproductions.TLPLib.Components;
 using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.unity_serialization;
+using com.tinylabproductions.TLPGame.Purchases;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests {
@@ -47,22 +56,102 @@ namespace Game.Tests {
     }
   
     [Fact]
-    public void J21_a_coins_button_goes_to_billing_which_answers_unpaid() {
+    public void J21_the_coins_view_opens_buy_coins_whose_buttons_go_to_billing_and_close_goes_back() {
       var game = DemoScene.build();
       Host.step();
-      var shopTab = game.get<MinecraftPausePanelBinding>("pausePanel").get<MinecraftPausePanelBinding.Tab>("shopTab");
-      shopTab.header.get<UIClickForwarder>("_clickForwarder").OnPointerClick(new PointerEventData());
-      var button = shopTab.panel.GetComponentInChildren<BuyCoinsButton>();
-      button.button.OnPointerClick(new PointerEventData());
+      Flow.click(game.get<GameCoinsView>("coinsView").get<UIClickForwarder>("buyCoins").gameObject);
+      Assert.Equal(ScreensEnum.BuyCoins, game.screens.current.get.screenType);
+      var dialog = game.get<BuyCoinsScreen>("buyCoinsScreen").GetComponentInChildren<BuyCoinsDialogBinding>();
+      var buttons = dialog.GetComponentsInChildren<BuyCoinsButton>();
+      Assert.Equal(new[] { "100 $0.99", "500 $3.99" }, buttons.Select(b => $"{b.amount.text} {b.price.text}"));
+      var free = dialog.get<object>("freeCoinsOpt").get<BuyCoinsDialogBinding.FreeCoinsBinding>("_value");
+      Assert.False(free.freeCoinsContainer.activeSelf);
+      Flow.click(free.clickForwarded.gameObject);
+      Flow.click(buttons[0].button.gameObject);
       Host.steps(90);
-      Assert.Equal(100, game.coins.savedCoins);
-      Assert.Equal(100, game.coins.viewCoins);
+      Assert.Equal((100, 100), (game.coins.savedCoins, game.coins.viewCoins));
 
-      game.iab.approveNextPurchase(game.get<com.tinylabproductions.TLPGame.Purchases.VirtualCurrencyIAP[]>("coinsIAPs")[0]);
-      button.button.OnPointerClick(new PointerEventData());
-      Host.steps(90);
-      Assert.Equal(200, game.coins.savedCoins);
-      Assert.Equal(200, game.coins.viewCoins);
+      game.iab.approveNextPurchase(game.get<VirtualCurrencyIAP[]>("coinsIAPs")[0]);
+      Flow.click(buttons[0].button.gameObject);
+      Host.steps(300);
+      Assert.Equal((200, 200), (game.coins.savedCoins, game.coins.viewCoins));
+      Assert.Equal(ScreensEnum.Start, game.screens.current.get.screenType);
+      Flow.click(game.get<GameCoinsView>("coinsView").get<UIClickForwarder>("buyCoins").gameObject);
+      Flow.click(dialog.get<UnityOptionUIClickForwarder>("closeButton").value.get.gameObject);
+      Assert.Equal(ScreensEnum.Start, game.screens.current.get.screenType);
+    }
+
+    [Fact]
+    public void J36_one_screen_at_a_time_from_start_to_a_won_and_a_lost_level_and_back() {
+      Physics2D.gravity = Vector2.zero; // no ground holds the car: the flipped car lies where it is
+      var game = DemoScene.build();
+      Host.step();
+      var flow = new Flow(game);
+      ScreensEnum shown() => game.screens.current.get.screenType;
+      var start = flow.screen<StartScreen>();
+      Assert.Equal(ScreensEnum.Start, shown());
+      Host.setKey(KeyCode.Escape, true);
+      Host.step();
+      Host.setKey(KeyCode.Escape, false);
+      Assert.Equal(ScreensEnum.Start, shown());
+      Flow.click(start.get<UIClickForwarder>("_start").gameObject);
+      Assert.False(start.gameObject.activeSelf);
+      flow.playLevel(1);
+      var info = flow.screen<LevelSelectScreenAdvanced>().get<LevelInfoPanelBinding>("levelInfoPanel");
+      Assert.Equal(new[] { "Complete level in 1:00", "Find special star" }, new[] { "_achievement1", "_achievement2" }.Select(f => info.get<Text>(f).text));
+      Assert.Equal((ScreensEnum.Play, 4), (shown(), game.fuel.currentFuel.value));
+
+      flow.collectItems();
+      var finished = flow.screen<LevelFinishedScreenAdvanced>();
+      Assert.Equal((ScreensEnum.LevelFinished, true), (shown(), finished.get<GameObject>("wonGO").activeSelf));
+      Assert.False(finished.get<UIClickForwarder>("next").gameObject.activeSelf);
+      flow.press("continueOnWin");
+      Assert.Equal(ScreensEnum.LevelSelect, shown());
+      flow.playLevel(1);
+      flow.collectItems();
+      flow.press("next");
+      Assert.Equal((ScreensEnum.Play, 2), (shown(), game.fuel.currentFuel.value));
+      flow.lose();
+      Assert.Equal((ScreensEnum.LevelFinished, true), (shown(), finished.get<GameObject>("lostGO").activeSelf));
+      Assert.False(game.worldModel.canPlayLevel(new LevelId("demo", new LevelNumber(3))));
+      flow.press("restartOnLose");
+      Assert.Equal((ScreensEnum.Play, 1), (shown(), game.fuel.currentFuel.value));
+      flow.lose();
+      flow.press("homeOnLose");
+      Assert.Equal(ScreensEnum.Start, shown());
+
+      Flow.click(game.get<MinecraftPausePanelBinding>("pausePanel").get<UIClickForwarder>("noAds").gameObject);
+      Flow.click(flow.screen<NoAdsScreen>().get<UIClickForwarder>("_unlock").gameObject);
+      Assert.Equal(ScreensEnum.NoAds, shown());
+      Flow.click(flow.screen<NoAdsScreen>().get<UIClickForwarder>("_close").gameObject);
+      Assert.Equal(ScreensEnum.Start, shown());
+    }
+
+    [Fact]
+    public void J10_the_world_car_goes_faster_after_the_speed_upgrade_and_its_part_animation_follows_the_wheel() {
+      Physics2D.gravity = Vector2.zero;
+      var game = DemoScene.build();
+      Host.step();
+      var flow = new Flow(game);
+      float drive() {
+        flow.playLevel(1);
+        var car = (Assets.Code.Car) game.car;
+        Assert.Equal(new Vector3(0, -5, 0), car.transform.position);
+        Host.setKey(KeyCode.RightArrow, true);
+        Host.steps(40);
+        Host.setKey(KeyCode.RightArrow, false);
+        Assert.Equal(-car.leftWheel.angularVelocity * 0.01f, car.GetComponentInChildren<CarAnimationWithSkeletonAnimation>().skeletonAnimation.timeScale, 3);
+        Host.setKey(KeyCode.Escape, true);
+        Host.step();
+        Host.setKey(KeyCode.Escape, false);
+        return car.body.velocity.x;
+      }
+      Flow.click(flow.screen<StartScreen>().get<UIClickForwarder>("_start").gameObject);
+      var slow = drive();
+      Assert.Equal(20, game.car.calculatedMaxSpeed);
+      game.upgradeModels.carSpeed.upgrade();
+      Assert.True(drive() > slow + 3);
+      Assert.Equal(25, game.car.calculatedMaxSpeed);
     }
   }
 }
