@@ -232,7 +232,10 @@ namespace Assets.Code.Init {
       );
 
       if (!grid) return;
-      blockInventory = new BlockInventory.Init(inventory, RxVal.cached(true), maxInInventory);
+      blockInventory = new BlockInventory.Init(
+        inventory, RxVal.cached(true),
+        type => upgradeModels.backpack.currentLevel.map(level => maxInInventory(type, level.data.inventorySizeMultiplier))
+      );
       blockInventory.inventoryTouch.subscribe(tracker, _ => inventoryTookTouch = true);
       blockActionIndicator = new BlockActionIndicator.Init(actionIndicator, upgradeModels);
       minecraftPausePanel = new MinecraftPausePanelBinding.Init(
@@ -362,7 +365,10 @@ namespace Assets.Code.Init {
       Destroy(block.gameObject);
       foreach (var obtainable in mineable.obtainableBlock.value) {
         var type = obtainable.blockType;
-        var room = (uint) Mathf.Max(0, (int) maxInInventory(type).value - (int) blockInventory.amountOfBlocks(type));
+        var room = (uint) Mathf.Max(
+          0, (int) maxInInventory(type, upgradeModels.backpack.currentLevel.value.data.inventorySizeMultiplier)
+             - (int) blockInventory.amountOfBlocks(type)
+        );
         if (room > 0) blockInventory.addBlocks(type, Math.Min(room, mineable.singleMineValue));
         if (room < mineable.singleMineValue)
           foreach (var effect in obtainable.inventoryIsFullEffect.value)
@@ -376,9 +382,8 @@ namespace Assets.Code.Init {
       blockActionIndicator.invokeCompletion(state);
     }
 
-    IRxVal<uint> maxInInventory(BlockType type) => upgradeModels.backpack.currentLevel.map(
-      level => (uint) (type.maxSizeInInventory * level.data.inventorySizeMultiplier)
-    );
+    static uint maxInInventory(BlockType type, float inventorySizeMultiplier) =>
+      (uint) (type.maxSizeInInventory * inventorySizeMultiplier);
 
     UpgradeModel<MiningSpeedData, MiningSpeedDataWithPrice> toolModel(MiningTools.MiningTool tool) {
       switch (tool) {
