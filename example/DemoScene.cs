@@ -120,7 +120,8 @@ public static class DemoScene {
     var bound = Array.CreateInstance(vfx.get<Array>("_blockBindingParameters").GetType().GetElementType(), 2);
     for (var i = 0; i < 2; i++) bound.SetValue(Activator.CreateInstance(bound.GetType().GetElementType(), true).set("_blockType", i == 0 ? dirt : stone), i);
     vfx.set("_blockBindingParameters", bound);
-    indicator.set("onActionCompleted", on(indicator.transform, sound("minedSound", scene).Play));
+    indicator.set("onActionCompleted", on(indicator.transform, sound("minedSound", scene).Play))
+      .set("onActionInterrupted", on(indicator.transform, sound("interruptedSound", scene).Play));
 
     var dialog = (BuyCoinsDialogBinding) add(typeof(BuyCoinsDialogBinding), Host.prefab("buyCoinsDialog"));
     dialog.set("_buyCoinsButtons", new List<BuyCoinsButton> { add<BuyCoinsButton>("coins100", dialog.transform), add<BuyCoinsButton>("coins550", dialog.transform) });
@@ -156,9 +157,13 @@ public static class DemoScene {
     var levelButtons = Enumerable.Range(1, 3).Select(i => add<UIClickForwarder>("level " + i, levelSelect.transform)).ToArray();
     levelSelect.set("levelSelectPanel", obj("levels", levelSelect.transform).AddComponent<LevelSelectPanelBase>()
       .set("_world", world).set("_levelButtons", levelButtons)).wired();
+    // The finished screen's won buttons lie under its won object, the lost ones under its lost object.
+    var finished = (LevelFinishedScreenAdvanced) add(typeof(LevelFinishedScreenAdvanced), Host.prefab("levelFinished"));
+    foreach (var n in new[] { "restartOnWin", "homeOnWin", "next", "continueOnWin", "restartOnLose", "homeOnLose", "continueOnLose" })
+      finished.get<Component>(n).transform.SetParent(finished.get<GameObject>(n.EndsWith("Lose") ? "lostGO" : "wonGO").transform, false);
     world.set("_prefix", "demo").set("_numberOfLevels", 3).set("_advancedMode", true).set("_carPhysics", carBehaviour)
       .set("_levelSelectScreenPrefab", levelSelect)
-      .set("_finishScreenPrefab", add(typeof(LevelFinishedScreenAdvanced), Host.prefab("levelFinished")))
+      .set("_finishScreenPrefab", finished)
       .set("achievements", new List<WorldBinding.LevelAchievments> {
         achievements(1, WorldBinding.AchievementType.STAR, 0), achievements(2, WorldBinding.AchievementType.BACKFLIPS, 2)
       }).wired();
@@ -170,11 +175,12 @@ public static class DemoScene {
 
     var start = obj("startScreen", scene).AddComponent<StartScreen>()
       .set("promoGamePlaces", new List<Transform> { obj("promo 1", scene).transform, obj("promo 2", scene).transform }).wired();
-    // A 2x2 puzzle of a 4x4 texture, and a stream that spawns a dirt block every 2 seconds.
+    // A 2x2 puzzle of a 4x4 texture with a seed, and a stream that spawns a dirt block every 2 seconds.
     var puzzle = ScriptableObject.CreateInstance<PuzzleBox>();
     puzzle.texture = new Texture2D(4, 4);
     puzzle.puzzleColumnCount = puzzle.puzzleRowCount = 2;
     puzzle.puzzleWorldHeight = 2;
+    puzzle.set("_seed", some<UnityOptionULong>(7UL));
     var part = Host.prefab("puzzlePart", typeof(RectTransform)).AddComponent<DraggablePuzzlePart>();
     part.set("_renderer", part.gameObject.AddComponent<MeshRenderer>()).wired();
     obj("stream", scene).AddComponent<BlockStream>().set("spawn", dirt.baseBlock).set("_spawnTime", 2f).transform.position = new Vector3(6, 0, 0);

@@ -21,7 +21,7 @@ public class Flow {
   public Flow(GameInit game) { this.game = game; }
 
   public static void click(GameObject g) => g.GetComponent<UIClickForwarder>().OnPointerClick(new PointerEventData());
-  static string shown(Component c) => string.Join(" ", c.GetComponentsInChildren<UIClickForwarder>().Where(b => b.gameObject.activeSelf).Select(b => b.name));
+  static string shown(Component c) => string.Join(" ", c.GetComponentsInChildren<UIClickForwarder>().Where(b => b.gameObject.activeInHierarchy).Select(b => b.name));
   public T screen<T>() where T : Component => game.transform.parent.GetComponentInChildren<T>(true);
 
   void say(string what) =>
@@ -88,6 +88,12 @@ public class Flow {
     collectItems();
     press("continueOnWin");
     say($"continue: level 2 playable {game.worldModel.canPlayLevel(new Assets.Code.Models.LevelId("demo", new Assets.Code.Models.LevelNumber(2)))}");
+    Host.setKey(KeyCode.Escape, true);
+    Host.step();
+    Host.setKey(KeyCode.Escape, false);
+    say("Escape on the level select: the finished level is not gone back to");
+    click(start.get<UIClickForwarder>("_start").gameObject);
+    say("play pressed");
   }
 
   public void secondWinNextAndLoss() {

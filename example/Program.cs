@@ -83,14 +83,20 @@ static class Program {
     Console.WriteLine($"shop: pickaxe picked, {level("pickaxe")}, upgrade price {shop.get<Text>("upgradePrice").text}, coins {coins.coins}");
     click(shop, "upgradeClickForwarder");
     Console.WriteLine($"shop: pickaxe upgraded: coins {coins.coins}, {level("pickaxe")}, model level {game.upgradeModels.pickaxe.currentLevel.value.levelIndex}");
+    // A finger held on the dirt at (2,0), then slid onto the stone at (2,-1) and held there.
+    Host.setMouse(new Vector3(960 + 2 * 108, 540, 0));
+    Host.setKey(KeyCode.Mouse0, true);
+    Host.steps(5);
     frames = touch(2, -1, 200);
-    Console.WriteLine($"touch (2,-1) held: stone mined with the better pickaxe in {frames} frames, cell (2,-1) {cell(2, -1)}, inventory {inventory()}");
+    Console.WriteLine($"touch held on (2,0) for 5 frames, then slid onto (2,-1): the indicator's interrupted event played its sound {sound(game, "interruptedSound").isPlaying}, " +
+      $"stone mined with the better pickaxe in {frames} frames, cell (2,0) {cell(2, 0)}, cell (2,-1) {cell(2, -1)}, inventory {inventory()}");
 
     var stream = game.transform.parent.GetComponentInChildren<BlockStream>();
     Console.WriteLine($"after {Time.time:F1} s the stream at (6,0) has spawned {stream.transform.childCount} {stream.GetComponentInChildren<Block>().blockType.name} blocks on its own");
     var part = game.get<RectTransform>("puzzleZone").GetComponentInChildren<DraggablePuzzlePart>();
     var uv = part.GetComponent<MeshFilter>().mesh.uv;
     Console.WriteLine($"puzzle: {game.get<RectTransform>("puzzleZone").childCount} parts; the first shows uv ({uv[0].x}, {uv[0].y})-({uv[2].x}, {uv[2].y}) of the {part.renderer.sharedMaterial.mainTexture.width}x{part.renderer.sharedMaterial.mainTexture.height} texture");
+    Console.WriteLine($"  the parts start at random places of the 2x2 zone (seed 7): {string.Join(", ", game.get<RectTransform>("puzzleZone").GetComponentsInChildren<DraggablePuzzlePart>().Select(p => $"({p.transform.localPosition.x:F2}, {p.transform.localPosition.y:F2})"))}");
     var shopTab = game.get<MinecraftPausePanelBinding>("pausePanel").get<MinecraftPausePanelBinding.Tab>("shopTab");
     click(shopTab.header, "_clickForwarder");
     var button = shopTab.panel.GetComponentInChildren<BuyCoinsButton>();

@@ -151,6 +151,15 @@ namespace Game.Tests {
       b.backing.OnEndDrag(at(70, 20));
       Assert.Equal((7, true, true), (b.backing.renderer.sortingOrder, b.glow.enabled, b.invisibleUiClickEventsReceiver.enabled));
       Assert.Equal(new[] { "drag1", "slotted1", "drag2", "back2" }, log);
+
+      // The game's puzzle: its parts start at random places of the 2x2 zone, the same for the same seed.
+      Vector3[] layout() {
+        Scene.reset();
+        return DemoScene.build().get<RectTransform>("puzzleZone").GetComponentsInChildren<DraggablePuzzlePart>().Select(p => p.transform.localPosition).ToArray();
+      }
+      var first = layout();
+      Assert.Equal(first, layout());
+      Assert.Equal(4, first.Distinct().Count(p => p.x >= 0 && p.x <= 2 && p.y >= 0 && p.y <= 2));
     }
 
     [Fact]

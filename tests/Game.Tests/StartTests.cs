@@ -22,6 +22,12 @@ namespace Game.Tests {
   public class StartTests {
     public StartTests() => Scene.reset();
 
+    static void escape() {
+      Host.setKey(KeyCode.Escape, true);
+      Host.step();
+      Host.setKey(KeyCode.Escape, false);
+    }
+
     static void touch(int x, int y, int frames) {
       Host.setMouse(new Vector3(960 + x * 108, 540 + y * 108, 0));
       Host.setKey(KeyCode.Mouse0, true);
@@ -33,8 +39,15 @@ namespace Game.Tests {
     [Fact]
     public void J5_a_mined_block_reaches_the_inventory_and_a_placed_one_leaves_it() {
       var game = DemoScene.build();
-      Host.step();
       var grid = game.get<BlockGridManager>("grid");
+      var place = new GameObject("place").transform;
+      place.position = new Vector3(3, 0, 0);
+      var (before, placed) = (new Counter(), new Counter());
+      var tutorial = new BlockPlacingTutorial().set("_beforePlacing", new[] { Scene.ev(before.inc) }).set("_placesWithEvents", new[] {
+        new BlockPlacingTutorial.PlaceWithEvents().set("_blockPlace", place).set("_whenBlockPlaced", new[] { Scene.ev(placed.inc) }) });
+      game.set("placingTutorial", new UnityOptionBlockPlacingTutorial().set("_isSome", true).set("_value", tutorial));
+      Host.step();
+      Assert.Equal(1, before.n);
       var inventory = game.blockInventory;
       string cell(int x, int y) => grid.getBlock(new Point2D(x, y)).fold("empty", b => b.blockType.name);
 
@@ -50,9 +63,18 @@ namespace Game.Tests {
       touch(3, 0, 1);
       Assert.Equal("dirt", cell(3, 0));
       Assert.Empty(inventory.blocksOwned);
+      Assert.Equal((1, 1, true), (before.n, placed.n, tutorial.allBlocksPlacedRx.value));
 
       touch(4, 0, 1);
       Assert.Equal("empty", cell(4, 0));
+
+      // Held on the dirt at (2,0), then slid onto the stone at (2,-1): mining is interrupted and goes on there.
+      Host.setMouse(new Vector3(960 + 2 * 108, 540, 0));
+      Host.setKey(KeyCode.Mouse0, true);
+      Host.steps(5);
+      touch(2, -1, 70);
+      Assert.Equal(("dirt", "empty"), (cell(2, 0), cell(2, -1)));
+      Assert.True(game.transform.parent.GetComponentsInChildren<AudioSource>().Single(a => a.name == "interruptedSound").isPlaying);
     }
   
     [Fact]
@@ -90,9 +112,7 @@ namespace Game.Tests {
       ScreensEnum shown() => game.screens.current.get.screenType;
       var start = flow.screen<StartScreen>();
       Assert.Equal(ScreensEnum.Start, shown());
-      Host.setKey(KeyCode.Escape, true);
-      Host.step();
-      Host.setKey(KeyCode.Escape, false);
+      escape();
       Assert.Equal(ScreensEnum.Start, shown());
       Flow.click(start.get<UIClickForwarder>("_start").gameObject);
       Assert.False(start.gameObject.activeSelf);
@@ -107,6 +127,9 @@ namespace Game.Tests {
       Assert.False(finished.get<UIClickForwarder>("next").gameObject.activeSelf);
       flow.press("continueOnWin");
       Assert.Equal(ScreensEnum.LevelSelect, shown());
+      escape();
+      Assert.Equal(ScreensEnum.Start, shown());
+      Flow.click(start.get<UIClickForwarder>("_start").gameObject);
       flow.playLevel(1);
       flow.collectItems();
       flow.press("next");
@@ -114,8 +137,12 @@ namespace Game.Tests {
       flow.lose();
       Assert.Equal((ScreensEnum.LevelFinished, true), (shown(), finished.get<GameObject>("lostGO").activeSelf));
       Assert.False(game.worldModel.canPlayLevel(new LevelId("demo", new LevelNumber(3))));
+      escape();
+      Assert.Equal(ScreensEnum.LevelSelect, shown());
+      flow.playLevel(1);
+      flow.lose();
       flow.press("restartOnLose");
-      Assert.Equal((ScreensEnum.Play, 1), (shown(), game.fuel.currentFuel.value));
+      Assert.Equal((ScreensEnum.Play, 0), (shown(), game.fuel.currentFuel.value));
       flow.lose();
       flow.press("homeOnLose");
       Assert.Equal(ScreensEnum.Start, shown());
@@ -141,13 +168,13 @@ namespace Game.Tests {
         Host.steps(40);
         Host.setKey(KeyCode.RightArrow, false);
         Assert.Equal(-car.leftWheel.angularVelocity * 0.01f, car.GetComponentInChildren<CarAnimationWithSkeletonAnimation>().skeletonAnimation.timeScale, 3);
-        Host.setKey(KeyCode.Escape, true);
-        Host.step();
-        Host.setKey(KeyCode.Escape, false);
+        escape();
         return car.body.velocity.x;
       }
       Flow.click(flow.screen<StartScreen>().get<UIClickForwarder>("_start").gameObject);
       var slow = drive();
+      flow.collectItems(); // the level left by back is over: no finished screen
+      Assert.Equal(ScreensEnum.LevelSelect, game.screens.current.get.screenType);
       Assert.Equal(20, game.car.calculatedMaxSpeed);
       game.upgradeModels.carSpeed.upgrade();
       Assert.True(drive() > slow + 3);

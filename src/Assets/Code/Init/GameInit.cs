@@ -143,6 +143,7 @@ namespace Assets.Code.Init {
     public ItemsToCollect levelItems { get; private set; }
 
     Option<Coroutine> mining = Option<Coroutine>.None;
+    Point2D miningCell;
     StartScreen.Init start;
     LevelSelectScreen.Init levelSelect;
     PlayScreen.Init play;
@@ -204,14 +205,14 @@ namespace Assets.Code.Init {
       }
       if (noAdsScreen) {
         tracker.track(noAds = new NoAdsScreen.Init(noAdsScreen));
-        noAds.unlockClicked.subscribe(tracker, _ => purchase(noAdsIAP, screens.back));
-        noAds.closeClicked.subscribe(tracker, _ => screens.back());
+        noAds.unlockClicked.subscribe(tracker, _ => purchase(noAdsIAP, back));
+        noAds.closeClicked.subscribe(tracker, _ => back());
       }
       if (backButton) {
         backButton.button.onDown.subscribe(tracker, _ => backButton.buttonPressed.invoke());
         backButton.button.onUp.subscribe(tracker, _ => {
           backButton.buttonReleased.invoke();
-          screens.back();
+          back();
         });
       }
       if (world) {
@@ -250,11 +251,14 @@ namespace Assets.Code.Init {
       );
     }
 
-    void Start() => show(start);
+    void Start() {
+      show(start);
+      foreach (var tutorial in placingTutorial.value) tutorial.beforePlacing.invoke();
+    }
 
     void Update() {
       mouse.value = new ScreenPosition(Input.mousePosition);
-      if (Input.GetKeyDown(KeyCode.Escape)) screens.back();
+      if (Input.GetKeyDown(KeyCode.Escape)) back();
       if (playing && car.lost) finishLevel(false);
       if (car) car.driveMode =
         Input.GetKey(KeyCode.RightArrow) ? BaseCar.DriveMode.AccelerateForward
@@ -264,7 +268,10 @@ namespace Assets.Code.Init {
         if ((int) (Time.time / stream.spawnTime) > (int) ((Time.time - Time.deltaTime) / stream.spawnTime)) stream.spawnBlock();
       if (!grid) return;
       // A touch that the inventory took (the UI gets it first) is not also a touch on the grid.
-      if (Input.GetMouseButtonDown(0) && !inventoryTookTouch) touch(gameCamera.ScreenToWorldPoint(Input.mousePosition));
+      var touched = gameCamera.ScreenToWorldPoint(Input.mousePosition);
+      if (Input.GetMouseButtonDown(0) && !inventoryTookTouch) touch(touched);
+      // A held touch that moves onto another cell while mining starts a new action there.
+      else if (Input.GetMouseButton(0) && mining.isSome && grid.worldToGridPos(touched) != miningCell) touch(touched);
       inventoryTookTouch = false;
       if (Input.GetMouseButtonUp(0) && mining.isSome) stopMining(BlockActionIndicator.CompletionState.Cancelled);
     }
@@ -281,6 +288,12 @@ namespace Assets.Code.Init {
 
     void show(IUsableScreen<ScreensEnum> screen) {
       if (screen != null) screens.show(screen);
+    }
+
+    // Back on the play screen leaves its level: a car lost or items collected after that finish nothing.
+    void back() {
+      if (screens.current.fold(false, s => s == play)) playing = false;
+      screens.back();
     }
 
     // A level is played in this scene: the world's car starts afresh at its start point, the level's items anew.
@@ -324,6 +337,7 @@ namespace Assets.Code.Init {
       foreach (var block in grid.getBlock(pos)) {
         foreach (var mineable in block.blockType.mineable.value) {
           if (block.blockType.destroyable) {
+            miningCell = pos;
             mining = StartCoroutine(mine(block, mineable)).some();
             return;
           }
@@ -401,7 +415,7 @@ namespace Assets.Code.Init {
       else if (e is ScreenEventNextLevelClicked && worldModel.canPlayLevel(next)) startLevel(next);
       else if (e is ScreenEventNextLevelClicked || e is ScreenEventContinueClicked) show(levelSelect);
       else if (e is ScreenEventHomeClicked) show(start);
-      else if (e is ScreenEventBackClicked) screens.back();
+      else if (e is ScreenEventBackClicked) back();
       else if (e is ScreenEventNoAdsClicked) show(noAds);
       else if (e is ScreenEventMoreGamesClicked more)
         foreach (var game in more.game) StartScreen.openUrl(game.app.url, analytics);
@@ -428,9 +442,11 @@ namespace Assets.Code.Init {
         onPaid();
       });
 
-    // Each part is the quad of its cell, showing that cell of the puzzle's texture.
+    // Each part is the quad of its cell, showing that cell of the puzzle's texture, and starts at a random place in
+    // the puzzle zone: the same seed, the same layout.
     void createPuzzle() {
       var size = puzzle.puzzleWorldHeight / puzzle.puzzleRowCount;
+      var rng = puzzle.seed.fold(() => Rng.now, seed => new Rng(seed));
       var material = new Material(Shader.Find("Unlit/Texture")) { mainTexture = puzzle.texture };
       for (var y = 0; y < puzzle.puzzleRowCount; y++)
       for (var x = 0; x < puzzle.puzzleColumnCount; x++) {
@@ -450,6 +466,9 @@ namespace Assets.Code.Init {
           () => _puzzlePartsSlotted.value++, () => { }, () => { }
         );
         part.backing.renderer.sharedMaterial = material;
+        part.backing.transform.localPosition = new Vector2(
+          rng.nextFloatInRange(0, puzzle.puzzleColumnCount * size), rng.nextFloatInRange(0, puzzle.puzzleWorldHeight)
+        );
         tracker.track(part);
       }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Code.Screens.enums;
+using Assets.modules.screen_controller;
 using com.tinylabproductions.TLPLib.Functional;
 using UnityEngine;
 
@@ -27,6 +28,8 @@ namespace Assets.Code.Screens {
 
       public override GameObject gameObject => backing.gameObject;
       public Option<IScreenWithCoinsView> asScreenWithCoinsView => Option<IScreenWithCoinsView>.None;
+      // A finished level is not gone back to.
+      public override bool recordInHistory(IScreen<ScreensEnum> newScreen) => newScreen.screenType != ScreensEnum.LevelFinished;
 
       public void Dispose() {
         if (current == this) current = null;

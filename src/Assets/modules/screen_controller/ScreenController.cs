@@ -11,10 +11,12 @@ namespace Assets.modules.screen_controller {
       foreach (var screen in screens) screen.gameObject.SetActive(false);
     }
 
+    // A screen that is already in the history is gone back to: the history above it is dropped.
     public void show(IUsableScreen<A> screen) {
       foreach (var previous in current) {
         previous.onLeave();
-        if (previous.recordInHistory(screen)) history.Push(previous);
+        if (history.Contains(screen)) while (history.Pop() != screen) { }
+        else if (previous.recordInHistory(screen)) history.Push(previous);
       }
       enter(screen);
     }

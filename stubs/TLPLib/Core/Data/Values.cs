@@ -55,6 +55,8 @@ namespace com.tinylabproductions.TLPLib.Data {
 
     public int nextIntInRange(int from, int toExclusive) =>
       toExclusive <= from ? from : from + (int) (nextULong() % (ulong) (toExclusive - from));
+
+    public float nextFloatInRange(float from, float to) => from + (to - from) * (nextULong() >> 40) / (float) (1UL << 24);
   }
 
   public sealed class ErrorMsg {
