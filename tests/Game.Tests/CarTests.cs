@@ -94,6 +94,10 @@ namespace Game.Tests {
       c.set("brakeWhenReleased", false);
       fixedSteps(1);
       Assert.False(wj.useMotor || hj.useMotor);
+      // Reversing below the reverse speed keeps the motors on with disableMotorOnHighSpeed.
+      c.set("disableMotorOnHighSpeed", true).driveMode = BaseCar.DriveMode.AccelerateBackward;
+      fixedSteps(1);
+      Assert.True(wj.useMotor && hj.useMotor);
     }
 
     [Fact]
@@ -189,6 +193,13 @@ namespace Game.Tests {
       Assert.True(playing(grind));
       fixedSteps(1);
       Assert.False(playing(grind));
+      // Riding again within those frames keeps its sound.
+      c.soundControl(SkateboardAnimState.Falling, SkateboardAnimState.Riding);
+      c.soundControl(SkateboardAnimState.Riding, SkateboardAnimState.Falling);
+      fixedSteps(1);
+      c.soundControl(SkateboardAnimState.Falling, SkateboardAnimState.Riding);
+      fixedSteps(4);
+      Assert.True(playing(ride));
 
       c.setKnockedDownState(true);
       c.setInvulnerabilityState(true);

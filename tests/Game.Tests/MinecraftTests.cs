@@ -135,7 +135,8 @@ namespace Game.Tests {
       var dirt = btype<BlockTypeReplaceable>("dirt").set("_maxSizeInInventory", 5u).set("_UIRepresentation", spr("dirt"));
       var stone = btype<BlockTypeCraftable>("stone");
       var enabled = RxRef.a(true);
-      var init = new BlockInventory.Init(inv, enabled, t => RxRef.a(t.maxSizeInInventory));
+      var stoneMax = RxRef.a(9u);
+      var init = new BlockInventory.Init(inv, enabled, t => t == stone ? stoneMax : RxRef.a(t.maxSizeInInventory));
       BlockInventorySlot view(BlockType t) => init.blocksOwned[t].slotView;
       string text(BlockType t) => view(t).GetComponentInChildren<Text>().text;
 
@@ -160,10 +161,14 @@ namespace Game.Tests {
 
       // Consuming more than held removes the slot; nothing is left.
       var stoneSlot = view(stone);
+      var stoneText = stoneSlot.GetComponentInChildren<Text>();
       init.consumeBlocks(stone, 9);
       Host.step();
       Assert.False(stoneSlot);
       Assert.Equal((0u, 1), (init.amountOfBlocks(stone), inv.get<BlockInventoryCarousel>("slotCarousel").elementsCount));
+      // The removed slot no longer follows its type's max size.
+      stoneMax.value = 4;
+      Assert.Equal("4", stoneText.text);
     }
 
     [Fact]

@@ -200,12 +200,17 @@ namespace Game.Tests {
         r.gameObject.AddComponent<Animated>();
         return r;
       }).ToArray();
+      var lava = Scene.add<MeshRenderer>("lava");
+      lava.sharedMaterial = new Material(shared) { name = "lava" };
+      lava.gameObject.AddComponent<Animated>();
       Host.step(1 / 30f);
       var copy = rs[0].sharedMaterial;
       Assert.Equal(("water (Copy)", copy), (copy.name, rs[1].sharedMaterial));
       Assert.Equal((new Vector2(0.25f, 0.75f), new Vector2(0.25f, 0.25f)), (copy.mainTextureOffset, copy.mainTextureScale));
       Host.step(0.2f);
       Assert.Equal(new Vector2(0.75f, 0.5f), copy.mainTextureOffset);
+      // Another source material animates in the same frames.
+      Assert.Equal(new Vector2(0.75f, 0.5f), lava.sharedMaterial.mainTextureOffset);
       Assert.Equal(Vector2.zero, shared.mainTextureOffset);
     }
 

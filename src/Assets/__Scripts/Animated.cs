@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class Animated : MonoBehaviour {
-  private static int lastTick = int.MinValue;
+  private static readonly Dictionary<Material, int> lastTicks = new Dictionary<Material, int>();
   private static readonly Dictionary<int, Material> dict = new Dictionary<int, Material>();
   private Renderer renderer;
 
@@ -25,8 +25,8 @@ public class Animated : MonoBehaviour {
   private const float framesPerSecond = 30f;
 
   private void Update() {
-    if (lastTick == Time.frameCount) return;
-    lastTick = Time.frameCount;
+    if (lastTicks.TryGetValue(renderer.sharedMaterial, out var lastTick) && lastTick == Time.frameCount) return;
+    lastTicks[renderer.sharedMaterial] = Time.frameCount;
 
     uTime += Time.deltaTime;
     var index = Mathf.RoundToInt(uTime * framesPerSecond);

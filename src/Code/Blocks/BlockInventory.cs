@@ -132,7 +132,7 @@ namespace Code.Blocks {
         var elementIndex = backing.slotCarousel.elementsCount - 1;
         backing.slotCarousel.setPageAnimated(elementIndex);
         slot.clickedOn.subscribe(
-          dt, blockTypeOpt => {
+          slot.gameObject, blockTypeOpt => {
             var index = backing.slotCarousel.indexOf(slot);
             backing.slotCarousel.setPageAnimated(index);
             anyCarouselItemClicked.push(F.unit);
@@ -149,7 +149,7 @@ namespace Code.Blocks {
           newSlotData.amountOfItem,
           (maxSize, _amountOfItem) => (maxSize != _amountOfItem).opt(_amountOfItem)
         ).subscribe(
-          dt, _amount => {
+          slot.gameObject, _amount => {
             if (_amount.valueOut(out var amount)) {
               newSlotData.slotView.setBlockAmount(amount);
             }

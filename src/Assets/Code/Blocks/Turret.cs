@@ -108,6 +108,7 @@ namespace Code.Blocks {
 
       private void removeTarget(Transform target) {
         _targetList.Remove(target);
+        if (_target.valueOut(out var current) && current != target) return;
         if (_targetList.headOption().valueOut(out var newTarget)) {
           setTarget(newTarget);
         }

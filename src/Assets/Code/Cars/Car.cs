@@ -244,11 +244,12 @@ namespace Assets.Code {
           useMotor = true;
           // Stay still until player starts driving.
           motor.motorSpeed = 0;
+          wheelJoint.motor = motor;
         }
         else {
           // Disallow driving above `maxSpeed` while driving forwards and vice versa.
           // Disallow slowing down when no acceleration.
-          if (!wantsToBrake && disableMotorOnHighSpeed && wheelJoint.jointSpeed < -maxSpeed) {
+          if (!wantsToBrake && disableMotorOnHighSpeed && (maxSpeed < 0 ? wheelJoint.jointSpeed > -maxSpeed : wheelJoint.jointSpeed < -maxSpeed)) {
             useMotor = false;
           }
         }
@@ -270,11 +271,12 @@ namespace Assets.Code {
           useMotor = true;
           // Stay still until player starts driving.
           motor.motorSpeed = 0;
+          hingeJoint.motor = motor;
         }
         else {
           // Disallow driving above `maxSpeed` while driving forwards and vice versa.
           // Disallow slowing down when no acceleration.
-          if (!wantsToBrake && disableMotorOnHighSpeed && hingeJoint.jointSpeed > maxSpeed) {
+          if (!wantsToBrake && disableMotorOnHighSpeed && (maxSpeed < 0 ? hingeJoint.jointSpeed < maxSpeed : hingeJoint.jointSpeed > maxSpeed)) {
             useMotor = false;
           }
         }

@@ -107,6 +107,9 @@ namespace Assets.modules.puzzle {
       }
 
       public void Dispose() {
+        backing.onBeginDrag -= onBeginDrag;
+        backing.onEndDrag -= onEndDrag;
+        backing.onDrag -= onDrag;
         onSlotted = null;
       }
     }

@@ -182,6 +182,7 @@ public class SkateboardCar : Assets.Code.Car
     {
         if (newSound.isSome)
         {
+            disableRailSoundAfterFrames = 0;
             realSetNewContinuousSound(newSound);
         }
         else

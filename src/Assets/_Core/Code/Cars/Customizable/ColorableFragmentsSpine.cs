@@ -41,6 +41,7 @@ namespace Assets.Code.Cars.Customizable {
           .Select(page => (Material) page.rendererObject)
           .Distinct();
 
+        foreach (var material in skeletonRenderer.CustomMaterialOverride.Values) Destroy(material);
         skeletonRenderer.CustomMaterialOverride.Clear();
         skeletonRenderer.CustomMaterialOverride.addAll(
           originalMaterials.Select(originalMaterial => {
