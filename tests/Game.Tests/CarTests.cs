@@ -1,4 +1,4 @@
-// Tests of the cars jobs J10-J17: car physics, skateboard, rocket boost, animations, colours, part sprites, parts, braking.
+// Tests of the cars: car physics, skateboard, rocket boost, animations, colours, part sprites, parts, braking.
 using System;
 using System.Linq;
 using Assets.Code;
@@ -67,7 +67,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J10_car_drives_forward_capped_and_brakes_when_released() {
+    public void car_drives_forward_capped_and_brakes_when_released() {
       var c = car<Car>(out var wj, out var hj).set("brakeWhenReleased", true);
       c.init(true, noHp, new CarInitData(1.5f).some());
       fixedSteps(5);
@@ -101,7 +101,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J10_acceleration_settings_and_tilt_inertia_shape_the_forces() {
+    public void acceleration_settings_and_tilt_inertia_shape_the_forces() {
       var c = car<Car>(out var wj, out var hj).set("accelerationSettings", new Car.UnityOptionCarAccelerations(
         new Car.CarAccelerations(new Car.CarAcceleration(100, 1000, 229.2f), new Car.CarAcceleration(7, 70, 1)).some()));
       var ti = c.get<object>("tiltInertia");
@@ -121,7 +121,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J10_car_flipped_over_without_wheel_contact_is_lost() {
+    public void car_flipped_over_without_wheel_contact_is_lost() {
       var c = car<Car>(out _, out _);
       c.transform.rotation = Quaternion.Euler(0, 0, 180);
       c.init(true, noHp, F.none<CarInitData>());
@@ -138,7 +138,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J17_break_routine_slows_x_velocity_linearly_to_zero() {
+    public void break_routine_slows_x_velocity_linearly_to_zero() {
       var a = Scene.add<Rigidbody2D>("a");
       var b = Scene.add<Rigidbody2D>("b");
       a.velocity = new Vector2(10, 3);
@@ -158,7 +158,7 @@ namespace Game.Tests {
     }
   
     [Fact]
-    public void J11_skateboard_rails_obstacles_righting_sounds_and_states() {
+    public void skateboard_rails_obstacles_righting_sounds_and_states() {
       var c = car<SkateboardCar>(out _, out _);
       GameObject fell = new GameObject("board"), shield = new GameObject("shield");
       shield.SetActive(false);
@@ -214,7 +214,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J12_rocket_routine_flies_for_its_duration_then_restores() {
+    public void rocket_routine_flies_for_its_duration_then_restores() {
       var c = car<Car>(out _, out _);
       c.transform.rotation = Quaternion.Euler(0, 0, 30);
       var r = c.gameObject.AddComponent<RocketBoostComponent>();
@@ -244,7 +244,7 @@ namespace Game.Tests {
     }
   
     [Fact]
-    public void J13_multiple_animations_by_speed_threshold_in_air_and_middle_wheel() {
+    public void multiple_animations_by_speed_threshold_in_air_and_middle_wheel() {
       var c = car<Car>(out _, out _);
       var sk = Scene.add<SkeletonAnimation>("skeleton");
       AudioClip fastClip = AudioClip.Create("fast", 1, 1, 1, false), airClip = AudioClip.Create("air", 1, 1, 1, false);
@@ -291,7 +291,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J13_simple_animation_speed_from_wheel_or_body_with_clamp_types() {
+    public void simple_animation_speed_from_wheel_or_body_with_clamp_types() {
       var c = car<Car>(out _, out _);
       c.leftWheel.angularVelocity = 200;
       c.body.velocity = new Vector2(300, 0);
@@ -326,7 +326,7 @@ namespace Game.Tests {
     static T so<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
 
     [Fact]
-    public void J14_single_and_double_colours_cached_materials_and_spine_slots() {
+    public void single_and_double_colours_cached_materials_and_spine_slots() {
       var f = so<CarMaterialFactory>().set("spriteShader", Shader.Find("sprite")).set("spineShader", Shader.Find("spine"));
       var part = Scene.add<CarPartSpritesBase>();
       SpriteRenderer p = Scene.add<SpriteRenderer>("p", part.transform), s = Scene.add<SpriteRenderer>("s", part.transform);
@@ -372,7 +372,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J15_part_sprites_states_emission_animations_and_sorting_orders() {
+    public void part_sprites_states_emission_animations_and_sorting_orders() {
       var c = car<Car>(out _, out _);
       var ps = Scene.add<CarPartSprites>();
       var fx = Scene.add<ParticleSystem>("fx", ps.transform);
@@ -418,7 +418,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J16_part_sprites_load_by_guid_and_colours_join_palettes() {
+    public void part_sprites_load_by_guid_and_colours_join_palettes() {
       var guid = Guid.NewGuid();
       var wheel = so<WheelPartBinding>().set("_guid", guid.ToByteArray()).set("_type", so<WheelType>());
       var reference = so<CarPartSpritesReference>();

@@ -1,4 +1,4 @@
-// Tests of the menus, coins and world jobs (J18-J28): the screens' Init classes built from their bindings.
+// Tests of the menus, coins and world: the screens' Init classes built from their bindings.
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
@@ -57,7 +57,7 @@ namespace Game.Tests {
     static O opt<O>(object v) where O : new() => new O().set("_isSome", true).set("_value", v);
 
     [Fact]
-    public void J18_start_screen_shows_play_logo_xpromo_and_pushes_clicks() {
+    public void start_screen_shows_play_logo_xpromo_and_pushes_clicks() {
       var s = Scene.add<StartScreen>("start");
       var play = kid<Image>(s, "play"); var xp = kid<UIClickForwarder>(s, "xp"); var banner = kid<Image>(s, "banner");
       var title = kid<Text>(s, "title"); var places = rt(s, "places"); var place = kid(places, "p0").transform;
@@ -133,7 +133,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J19_level_select_starts_levels_and_advanced_panels_push_refills() {
+    public void level_select_starts_levels_and_advanced_panels_push_refills() {
       var w = new WorldModel(world());
       var basic = Scene.add<LevelSelectScreen>("basic").set("levelSelectPanel", panel(w.binding, Scene.add<Canvas>(), out var bb));
       var started = new List<LevelId>();
@@ -164,7 +164,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J19_a_level_that_cannot_be_played_opens_no_panel() {
+    public void a_level_that_cannot_be_played_opens_no_panel() {
       var wb = world(2);
       var w = new WorldModel(wb);
       var (init, s, buttons) = advanced(w);
@@ -201,7 +201,7 @@ namespace Game.Tests {
     static string[] shown(Dictionary<string, UIClickForwarder> b) => b.Where(kv => kv.Value.gameObject.activeSelf).Select(kv => kv.Key).ToArray();
 
     [Fact]
-    public void J20_level_finished_shows_result_animates_buttons_and_pushes_events() {
+    public void level_finished_shows_result_animates_buttons_and_pushes_events() {
       var ev = got();
       var (init, b, s) = finished(true, false);
       var interstitials = 0;
@@ -221,7 +221,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J20_lost_level_on_first_play_shows_only_continue() {
+    public void lost_level_on_first_play_shows_only_continue() {
       var ev = got();
       var (init, b, s) = finished(false, true);
       Assert.True(s.get<GameObject>("lostGO").activeSelf);
@@ -235,7 +235,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J22_buy_box_button_states_by_coins_and_free_boxes() {
+    public void buy_box_button_states_by_coins_and_free_boxes() {
       var b = Scene.add<BuyBoxButton>("box");
       GameObject gray = kid(b, "gray"), color = kid(b, "color");
       DG.Tweening.DOTweenAnimation anim(GameObject g) {
@@ -269,7 +269,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J23_coins_view_counts_to_new_value_and_shows_plus_icon() {
+    public void coins_view_counts_to_new_value_and_shows_plus_icon() {
       var v = Scene.add<GameCoinsView>("coinsView");
       var text = kid<Text>(v, "text"); var plus = kid(v, "plus"); var buy = kid<UIClickForwarder>(v, "buy");
       var icon = kid<Image>(v, "icon");
@@ -295,7 +295,7 @@ namespace Game.Tests {
     ).advancedSettings, purchased);
 
     [Fact]
-    public void J24_fuel_from_config_used_per_play_refilled_and_never_short_once_purchased() {
+    public void fuel_from_config_used_per_play_refilled_and_never_short_once_purchased() {
       var purchased = RxRef.a(false);
       var m = fuel(purchased);
       Assert.Equal(5, m.currentFuel.value);
@@ -318,7 +318,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J24_fuel_refills_one_per_wait_from_the_saved_refill_time() {
+    public void fuel_refills_one_per_wait_from_the_saved_refill_time() {
       PlayerPrefs.SetInt("advanced|fuel", 1);
       PlayerPrefs.SetString("advanced|lastRefill", (DateTime.Now - TimeSpan.FromSeconds(65)).Ticks.ToString());
       var m = fuel(RxRef.a(false));
@@ -333,7 +333,7 @@ namespace Game.Tests {
     class IntRef : Ref<int> { public int value { get; set; } }
 
     [Fact]
-    public void J25_timer_counts_to_target_with_pings_then_done() {
+    public void timer_counts_to_target_with_pings_then_done() {
       var r = new IntRef { value = 10 };
       var t = new TimerData(r, 6, 2f);
       int pings = 0, done = 0;
@@ -345,7 +345,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J26_no_ads_screen_shows_and_forwards_unlock_and_close() {
+    public void no_ads_screen_shows_and_forwards_unlock_and_close() {
       var s = Scene.add<NoAdsScreen>("noAds");
       s.set("_unlock", kid<UIClickForwarder>(s, "unlock")).set("_close", kid<UIClickForwarder>(s, "close"));
       s.gameObject.SetActive(false);
@@ -363,7 +363,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J27_world_labels_hp_achievements_notifications_and_icons() {
+    public void world_labels_hp_achievements_notifications_and_icons() {
       var wb = DemoScene.build().get<WorldBinding>("world").set("levelIndexOffset", 10).set("useCustomSceneName", true).set("_sceneName", "Hills");
       Assert.Equal(new[] { "Hills Level 11", "Hills Level 12", "Hills Level 13" }, wb.getAllLevelLabels().Select(l => l.name));
       Assert.True(wb.playerStartingHp.isNone);
@@ -381,7 +381,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J27_hp_below_one_raised_with_error_and_empty_notifications_give_defaults() {
+    public void hp_below_one_raised_with_error_and_empty_notifications_give_defaults() {
       var wb = world().set("_playerStartingHp", opt<com.tinylabproductions.TLPLib.unity_serialization.UnityOptionInt>(-4));
       WorldBinding.PlayerHp hp = default;
       Assert.Contains("playerStartingHp for world is less than 1", errors(() => hp = wb.playerStartingHp.get));
@@ -395,7 +395,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J28_coin_collected_rises_and_fades() {
+    public void coin_collected_rises_and_fades() {
       var a = Scene.add<CoinCollectedAnimation>("coin");
       var text = kid<Text>(a, "text");
       a.set("_text", text);

@@ -1,4 +1,4 @@
-// Tests of the Minecraft jobs J1-J4, J6-J9: inventory, upgrades, upgrade shop, mining indicator, consumables, placing tutorial, level objects, checks.
+// Tests of the Minecraft mode: inventory, upgrades, upgrade shop, mining indicator, consumables, placing tutorial, level objects, checks.
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
@@ -121,7 +121,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J1_inventory_adds_consumes_selects_and_dims() {
+    public void inventory_adds_consumes_selects_and_dims() {
       var slot = Scene.prefab<BlockInventorySlot>("slot");
       slot.set("blockRepresentation", slot.gameObject.AddComponent<Image>()).set("blockCountText", child<Text>(slot, "count"))
         .set("clickForwarder", slot.gameObject.AddComponent<UIClickForwarder>()).set("_border", toggle(slot, "border"));
@@ -172,7 +172,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J2_upgrade_models_level_up_keep_level_and_build_tools_purchasables_and_roster() {
+    public void upgrade_models_level_up_keep_level_and_build_tools_purchasables_and_roster() {
       var creatures = new[] { 0, 1, 2 }.Select(i => Scene.prefab<Creature>("creature" + i)).ToArray();
       var spawner = up<UpgradableCreatureSpawner>();
       spawner.initialValue.set("_creatureAddedToSpawnRoster", creatures[0]);
@@ -202,7 +202,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J2_upgrading_past_the_last_level_logs_an_error_and_stays() {
+    public void upgrading_past_the_last_level_logs_an_error_and_stays() {
       var m = models();
       m.turret.upgrade();
       m.turret.upgrade();
@@ -213,7 +213,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J3_shop_selects_upgrades_purchases_switches_tabs_and_tweens_coins() {
+    public void shop_selects_upgrades_purchases_switches_tabs_and_tweens_coins() {
       var icon = Scene.prefab<MinecraftUpgradeBinding>("icon");
       icon.gameObject.AddComponent<Canvas>();
       SortingLayerReference sorting(string n) { var r = ScriptableObject.CreateInstance<SortingLayerReference>(); r.sortingLayerName = n; return r; }
@@ -302,7 +302,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J4_mining_indicator_fires_events_fills_fades_and_swings_the_tool() {
+    public void mining_indicator_fires_events_fills_fades_and_swings_the_tool() {
       var prefab = Scene.prefab<BlockActionIndicator>("indicator");
       var image = child<Image>(prefab, "fill");
       var dirt = btype<BlockTypeReplaceable>("dirt");
@@ -361,7 +361,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J6_drill_destroys_blocks_in_its_way_until_an_undestroyable_one() {
+    public void drill_destroys_blocks_in_its_way_until_an_undestroyable_one() {
       var grid = Scene.add<BlockGridManager>();
       var m = models();
       up<UpgradableDrill>().initialValue.set("_amountOfBlocksToDestroyInItsWay", 4u).set("_timeToWaitBeforeEachBlock", Duration.fromSeconds(0.5f));
@@ -382,7 +382,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J6_golden_duck_lays_eggs_at_its_rate_and_spawner_spawns_a_roster_creature() {
+    public void golden_duck_lays_eggs_at_its_rate_and_spawner_spawns_a_roster_creature() {
       var grid = Scene.add<BlockGridManager>();
       up<UpgradableCreatureSpawner>().initialValue.set("_creatureAddedToSpawnRoster", Scene.prefab<Creature>("creature"));
       var m = models();
@@ -407,7 +407,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J6_water_bomb_fills_empty_cells_around_even_none_and_sponge_sucks_liquid_in() {
+    public void water_bomb_fills_empty_cells_around_even_none_and_sponge_sucks_liquid_in() {
       var grid = Scene.add<BlockGridManager>();
       var m = models();
       up<UpgradableWaterBomb>().initialValue.set("_amountSpawnedFromExplosion", 3u).set("_explosionRadius", 1u);
@@ -437,7 +437,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J6_turret_aims_shoots_at_its_rate_stops_when_it_loses_its_last_target_and_goes() {
+    public void turret_aims_shoots_at_its_rate_stops_when_it_loses_its_last_target_and_goes() {
       var grid = Scene.add<BlockGridManager>();
       var m = models();
       up<UpgradableTurret>().initialValue.set("_range", 4f).set("_fireRate", 2f).set("_duration", Duration.fromSeconds(3));
@@ -483,7 +483,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J7_placing_tutorial_fires_place_events_and_completes_when_every_place_is_taken() {
+    public void placing_tutorial_fires_place_events_and_completes_when_every_place_is_taken() {
       var grid = Scene.add<BlockGridManager>();
       BlockPlacingTutorial.PlaceWithEvents place(int x, out Counter c) {
         var t = node(grid, "place");
@@ -503,7 +503,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J8_stream_spawns_its_block_items_to_collect_complete_and_block_effect_goes() {
+    public void stream_spawns_its_block_items_to_collect_complete_and_block_effect_goes() {
       var stream = Scene.add<BlockStream>().set("spawn", Scene.prefab<Block>("falling"));
       stream.transform.position = new Vector3(2, 3, 0);
       Assert.Contains(stream, BlockStream.instances.active);
@@ -526,7 +526,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J9_checks_report_two_blocks_in_a_cell_and_a_base_block_of_another_type() {
+    public void checks_report_two_blocks_in_a_cell_and_a_base_block_of_another_type() {
       var dirt = btype<BlockTypeReplaceable>("dirt");
       var helper = Scene.add<BlockGridHelper>().set("blockWidth", 1f).set("blockHeight", 1f);
       block<Block>(dirt, 0, 0);

@@ -1,4 +1,4 @@
-// Tests of the other parts (J29-J35): asset swapping, mini games, puzzle, windy sprites, Animated, native ads, pointer.
+// Tests of the other parts: asset swapping, mini games, puzzle, windy sprites, Animated, native ads, pointer.
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
@@ -50,7 +50,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J29_swappers_take_their_type_from_the_level_part_on_awake() {
+    public void swappers_take_their_type_from_the_level_part_on_awake() {
       var (tree, rock, mat, clip) = level();
       Assert.Same(tree, swap<SpriteSwap>("tree").GetComponent<SpriteRenderer>().sprite);
       var asSprite = swap<SpriteSwap>("rock");
@@ -69,7 +69,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J29_missing_or_empty_swap_type_is_reported() {
+    public void missing_or_empty_swap_type_is_reported() {
       level();
       Assert.Contains("[PrefabSwap] Type \"tree\" does not exist in current Level Part", errors(() => swap<PrefabSwap>("tree")));
       Assert.Contains("[PrefabSwap] Type \"none\" is empty", errors(() => swap<PrefabSwap>("none")));
@@ -80,7 +80,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J30_mini_game_parts_fire_events_toggle_and_place_buttons() {
+    public void mini_game_parts_fire_events_toggle_and_place_buttons() {
       var fired = new int[5];
       CodeEvent c(int i) => Scene.ev(() => fired[i]++);
       var card = Scene.add<MemoryCard>().set("_onMatch", new[] { c(0), c(0) }).set("_onMismatch", new[] { c(1) });
@@ -124,7 +124,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J31_puzzle_part_dragged_into_its_slot_is_slotted_elsewhere_goes_back() {
+    public void puzzle_part_dragged_into_its_slot_is_slotted_elsewhere_goes_back() {
       var zone = (RectTransform) new GameObject("zone", typeof(RectTransform)).transform;
       var log = new List<string>();
       DraggablePuzzlePart.Init part(int n) {
@@ -163,7 +163,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J32_windy_sprites_get_cached_wind_meshes_and_the_manager_sets_the_shader() {
+    public void windy_sprites_get_cached_wind_meshes_and_the_manager_sets_the_shader() {
       var spr = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0));
       Mesh windy(WindySprite.Type type) {
         var g = new GameObject("windy");
@@ -192,7 +192,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J33_animated_flips_uv_frames_on_a_shared_material_copy() {
+    public void animated_flips_uv_frames_on_a_shared_material_copy() {
       var shared = new Material(Shader.Find("Sprites/Default")) { name = "water" };
       var rs = Enumerable.Range(0, 2).Select(i => {
         var r = Scene.add<MeshRenderer>("anim" + i);
@@ -215,7 +215,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J34_native_ad_replaces_texture_when_play_screen_starts_or_disables_itself() {
+    public void native_ad_replaces_texture_when_play_screen_starts_or_disables_itself() {
       var old = sprite(10);
       SpriteRenderer ad() {
         var g = new GameObject("ad");
@@ -247,7 +247,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J35_direction_pointer_sets_alpha_of_every_renderer() {
+    public void direction_pointer_sets_alpha_of_every_renderer() {
       var p = Scene.add<DirectionPointerBinding>();
       var rs = new[] { new Color(1, 0, 0, 1), new Color(0, 1, 0, 1) }.Select(c => {
         var r = kid<SpriteRenderer>(p, "r");

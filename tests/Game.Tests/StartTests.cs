@@ -1,4 +1,4 @@
-// J5 through the bootstrap of the example's scene: a finger on the grid mines a block or places the selected one.
+// Tests through the bootstrap of the example's scene: mining and placing, buy coins, the screen flow, the world car.
 using System.Linq;
 using Assets.Code.Currency;
 using Assets.Code.CarVisuals;
@@ -37,7 +37,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J5_a_mined_block_reaches_the_inventory_and_a_placed_one_leaves_it() {
+    public void a_mined_block_reaches_the_inventory_and_a_placed_one_leaves_it() {
       var game = DemoScene.build();
       var grid = game.get<BlockGridManager>("grid");
       var place = new GameObject("place").transform;
@@ -78,7 +78,7 @@ namespace Game.Tests {
     }
   
     [Fact]
-    public void J21_the_coins_view_opens_buy_coins_whose_buttons_go_to_billing_and_close_goes_back() {
+    public void the_coins_view_opens_buy_coins_whose_buttons_go_to_billing_and_close_goes_back() {
       var game = DemoScene.build();
       Host.step();
       Flow.click(game.get<GameCoinsView>("coinsView").get<UIClickForwarder>("buyCoins").gameObject);
@@ -104,7 +104,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J36_one_screen_at_a_time_from_start_to_a_won_and_a_lost_level_and_back() {
+    public void one_screen_at_a_time_from_start_to_a_won_and_a_lost_level_and_back() {
       Physics2D.gravity = Vector2.zero; // no ground holds the car: the flipped car lies where it is
       var game = DemoScene.build();
       Host.step();
@@ -155,7 +155,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void J10_the_world_car_goes_faster_after_the_speed_upgrade_and_its_part_animation_follows_the_wheel() {
+    public void the_world_car_goes_faster_after_the_speed_upgrade_and_its_part_animation_follows_the_wheel() {
       Physics2D.gravity = Vector2.zero;
       var game = DemoScene.build();
       Host.step();
