@@ -35,7 +35,7 @@ namespace MoreGames {
     }
   }
 
-  public static class LORVARELMoreGamesScreen {
+  public static class TLPMoreGamesScreen {
     public static class InitBase {
       public static GamePlaceBinding.Init prepareButton(
         XPromoShared shared, XPromoApp app, GamePlaceBinding place, IRxVal<bool> isPointerWithin

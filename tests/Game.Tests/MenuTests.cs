@@ -64,7 +64,7 @@ namespace Game.Tests {
       var prefab = Scene.prefab<MoreGames.GamePlaceBinding>("place");
       prefab.set("_button", prefab.gameObject.AddComponent<UIClickForwarder>()).set("_logo", prefab.gameObject.AddComponent<Image>());
       var logo = Scene.prefab<LogoUIBinding>("logo").set("_playButtonOffset", new Vector3(3, 4, 0));
-      s.set("_start", kid<UIClickForwarder>(s, "startBtn")).set("_startImage", play).set("lorvarelXPromo", xp)
+      s.set("_start", kid<UIClickForwarder>(s, "startBtn")).set("_startImage", play).set("tlpXPromo", xp)
         .set("_xpromoBackgroundBanner", banner).set("title", title).set("promoGamePlacesParent", places)
         .set("promoGamePlaces", new List<Transform> { place }).set("xpromoGamePrefabBinding", prefab);
       foreach (var f in new[] { "_startButtonOffsetTransform", "_settings", "_miniGamesInstantiateTransform", "_miniGamesInstantiateTransformLarge" })

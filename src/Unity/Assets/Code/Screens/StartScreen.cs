@@ -38,7 +38,7 @@ namespace Assets.Code.Screens {
     [FormerlySerializedAs("startImage")]
     [SerializeField, NotNull] Image _startImage;
     [SerializeField, NotNull, Help("This transforms position will be set to position set in LogoUIBinding")] RectTransform _startButtonOffsetTransform;
-    [SerializeField, NotNull] UIClickForwarder lorvarelXPromo;
+    [SerializeField, NotNull] UIClickForwarder tlpXPromo;
     [SerializeField, NotNull] RectTransform _settings;
     [SerializeField, NotNull] RectTransform promoGamePlacesParent;
     [SerializeField, NotNull, Help("Where the mini games button will be instantiated if mini games are available.")] RectTransform _miniGamesInstantiateTransform;
@@ -53,7 +53,7 @@ namespace Assets.Code.Screens {
     public class Init : DefaultScreen, IDisposable, GameUsableScreen {
       public delegate RectTransform CreateMiniGameButton(RectTransform smallButtonContainer, RectTransform largeButtonContainer);
       readonly StartScreen backing;
-      readonly IDelayedInitSubsystem<TLPXPromoStatefulConfig> lorvarelXPromoConfig;
+      readonly IDelayedInitSubsystem<TLPXPromoStatefulConfig> tlpXPromoConfig;
       readonly Future<ImmutableList<MoreGames.GamePlaceBinding.Init>> xPromoGames;
       readonly Option<LogoUIBinding> logoUIOpt = Option<LogoUIBinding>.None;
       readonly float originalXpromoBackFade;
@@ -83,19 +83,19 @@ namespace Assets.Code.Screens {
       }
 
       public Init(
-        StartScreen backing, IDelayedInitSubsystem<TLPXPromoStatefulConfig> lorvarelXPromoConfig,
+        StartScreen backing, IDelayedInitSubsystem<TLPXPromoStatefulConfig> tlpXPromoConfig,
         Option<LogoUIBinding> logoUiPrefab, Sprite playIcon, com.tinylabproductions.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
         Option<GreedyGamePromotion.Init> ggPromotion, Option<CreateMiniGameButton> createMiniGamesButtonFn,
         UnlockedFeatures unlockedFeatures)
       : base(ScreensEnum.Start) {
         this.backing = backing;
-        this.lorvarelXPromoConfig = lorvarelXPromoConfig;
+        this.tlpXPromoConfig = tlpXPromoConfig;
 
         originalXpromoBackFade = this.backing._xpromoBackgroundBanner.color.a;
         var xPromoActive = this.activeXPromoButton
           .map(active => active && unlockedFeatures.showExternalLinks);
         xPromoActive.subscribe(this.backing.gameObject, enabled => {
-          this.backing.lorvarelXPromo.gameObject.SetActive(enabled);
+          this.backing.tlpXPromo.gameObject.SetActive(enabled);
         });
         xPromoActive.zip(activeXPromoSidebar, F.and2).subscribe(
           this.backing.gameObject, 
@@ -105,10 +105,10 @@ namespace Assets.Code.Screens {
           }
         );
 
-        xPromoGames = lorvarelXPromoConfig.future.map(lorvarelXPromoCfg => {
-          var bannerCfg = lorvarelXPromoCfg.shared;
+        xPromoGames = tlpXPromoConfig.future.map(tlpXPromoCfg => {
+          var bannerCfg = tlpXPromoCfg.shared;
           var gamePlaces = ImmutableList.CreateBuilder<MoreGames.GamePlaceBinding.Init>();
-          var buttonSettings = lorvarelXPromoCfg.apps.Where(a => !a.isInstalled).ToImmutableArray();
+          var buttonSettings = tlpXPromoCfg.apps.Where(a => !a.isInstalled).ToImmutableArray();
           IRxVal<bool> isPointerWithin = RxVal.cached(false);
 
           for (int i = 0; i < backing.promoGamePlaces.Count && i < buttonSettings.Length; i++) {
@@ -121,7 +121,7 @@ namespace Assets.Code.Screens {
               var _ = new WWW((string) urlOpt);
             }
 
-            var xPromoGame = MoreGames.LORVARELMoreGamesScreen.InitBase.prepareButton(
+            var xPromoGame = MoreGames.TLPMoreGamesScreen.InitBase.prepareButton(
               bannerCfg, gamePlaceButton, gamePlace, isPointerWithin
             );
 
@@ -149,7 +149,7 @@ namespace Assets.Code.Screens {
           logoUIOpt = logo.some();
         }
 
-        backing.lorvarelXPromo.onClick.subscribe(
+        backing.tlpXPromo.onClick.subscribe(
           backing.gameObject,
           _ => eventStream.push(new ScreenEventMoreGamesClicked(this, Option<ScreenEventMoreGamesClicked.XPromoGameData>.None))
         );
@@ -164,7 +164,7 @@ namespace Assets.Code.Screens {
 
       public override void onEnter() {
         base.onEnter();
-        lorvarelXPromoConfig.tryInit();
+        tlpXPromoConfig.tryInit();
         backing.title.gameObject.SetActive(false);
         if (firstEnable) runAnimations();
         xPromoAnimCoroutine = new UnityCoroutine(
@@ -208,7 +208,7 @@ namespace Assets.Code.Screens {
 
         var xPromoGames = this.xPromoGames.value.get;
         var xPromoGameLogos = xPromoGames.Select(gamePlace => gamePlace.gameLogo).ToImmutableList();
-        if (backing.lorvarelXPromo.gameObject.activeSelf && xPromoGameLogos.nonEmpty()) {
+        if (backing.tlpXPromo.gameObject.activeSelf && xPromoGameLogos.nonEmpty()) {
           backing._xpromoBackgroundBanner.color = backing._xpromoBackgroundBanner.color.withAlpha(0);
           activeXPromoSidebar.value = true;
 
